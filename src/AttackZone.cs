@@ -1,0 +1,10 @@
+using UnityEngine;
+
+using UnityEngine.InputSystem;
+
+using UnityEngine.SceneManagement;
+
+public class AttackZone : MonoBehaviour
+{
+    public U_EnemyEncounterData[] possibleEnemyEncounters;
+}

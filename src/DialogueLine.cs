@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class DialogueLine
+{
+    public Speaker speaker;
+    public string dialogue;
+}

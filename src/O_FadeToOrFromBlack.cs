@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class O_FadeToOrFromBlack : MonoBehaviour
+{
+}

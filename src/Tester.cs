@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Tester : MonoBehaviour
+{
+    public Conversation convo;
+
+    public void StartConvo()
+    {
+        DialogueManager.StartConversation(convo);
+    }
+}
