@@ -1,0 +1,2 @@
+// The stand-in is one world: tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
