@@ -17,11 +17,10 @@ namespace UnityEngine
         public bool enabled = true;
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        [UnityStandIn.NonCopied] Material materialValue;
-        internal Material sharedMaterialValue;
+        Material materialValue;
         public Material material
         {
-            get => materialValue ??= sharedMaterialValue ?? new Material();
+            get => materialValue ??= new Material();
             set => materialValue = value;
         }
     }

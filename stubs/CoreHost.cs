@@ -25,7 +25,8 @@ namespace UnityStandIn
 
         public static void Reset()
         {
-            foreach (var go in World.objects.ToList()) go.destroyed = true;
+            // A component kept in a static (a singleton's instance) is gone too, as when Unity unloads its object.
+            foreach (var go in World.objects.ToList()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             World.objects.Clear();
             World.pendingAwake.Clear();
             World.pendingDestroy.Clear();

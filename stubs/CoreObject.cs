@@ -90,6 +90,7 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
+            if (c is MonoBehaviour) Cloner.InitSerialized(c);
             components.Add(c);
             World.ComponentAdded(c);
             return c;

@@ -311,6 +311,24 @@ namespace UnityStandIn
             return go;
         }
 
+        // Unity's serializer never leaves a serialized string, list, array or [Serializable] object null.
+        internal static void InitSerialized(object target)
+        {
+            foreach (var f in Fields(target.GetType(), false))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(t) || t.IsValueType || typeof(Delegate).IsAssignableFrom(t)) continue;
+                if (t == typeof(string)) f.SetValue(target, "");
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsSerializable || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    var value = Activator.CreateInstance(t, true);
+                    if (!(value is IList)) InitSerialized(value);
+                    f.SetValue(target, value);
+                }
+            }
+        }
+
         static IEnumerable<FieldInfo> Fields(Type type, bool all)
         {
             for (var t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
