@@ -189,7 +189,12 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "UnityStandIn");
+        static string dataPath = Path.Combine(Path.GetTempPath(), "UnityStandIn");
+        public static string persistentDataPath
+        {
+            get { Directory.CreateDirectory(dataPath); return dataPath; }
+            internal set => dataPath = value;
+        }
         public static void Quit() => UnityStandIn.Host.Quitted = true;
     }
 

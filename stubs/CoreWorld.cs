@@ -181,6 +181,7 @@ namespace UnityStandIn
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
+            if (routine == null) return null;
             if (!owner.gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
