@@ -42,7 +42,7 @@ public class L_Player : MonoBehaviour, U_IDataPersistence
     public void SaveData(ref U_GameData data)
     {
         Debug.Log(data.overworldLocation);
-        data.overworldLocation = lastPosition;
+        data.overworldLocation = transform.position;
         Debug.Log(data.overworldLocation);
     }
 

@@ -261,7 +261,13 @@ namespace UnityEngine.SceneManagement
         }
         static string[] BuildList => UnityStandIn.Host.Settings.GetProperty("scenes").EnumerateArray().Select(e => e.GetString()).ToArray();
         internal static void SetActive(string name) => active = new Scene { name = name, buildIndex = Array.IndexOf(BuildList, name) };
-        internal static void RaiseLoaded() => sceneLoaded?.Invoke(active, LoadSceneMode.Single);
+        // Each handler on its own: an exception in one is logged, as Unity does, and the others still hear the load.
+        internal static void RaiseLoaded()
+        {
+            foreach (var handler in sceneLoaded?.GetInvocationList() ?? Array.Empty<Delegate>())
+                try { ((Events.UnityAction<Scene, LoadSceneMode>)handler)(active, LoadSceneMode.Single); }
+                catch (Exception e) { Debug.LogException(e); }
+        }
 
         public static Scene GetActiveScene() => active;
         public static void LoadScene(string sceneName) => UnityStandIn.Host.pendingScene = sceneName;

@@ -1,0 +1,270 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Cinemachine;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.UIElements;
+using UnityStandIn;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class OverworldTests
+{
+    public OverworldTests()
+    {
+        Host.Reset();
+        Host.DataPath = Directory.CreateTempSubdirectory().FullName;
+    }
+
+    internal static void Save(U_GameData data) => File.WriteAllText(Path.Combine(Host.DataPath, "save.json"), JsonUtility.ToJson(data));
+    internal static U_GameData Saved() => JsonUtility.FromJson<U_GameData>(File.ReadAllText(Path.Combine(Host.DataPath, "save.json")));
+
+    internal static void RunUntil(Func<bool> done, float seconds = 30)
+    {
+        for (float t = 0; !done(); t += 1 / 60f)
+        {
+            Assert.True(t < seconds, "timed out");
+            Host.Frame();
+        }
+    }
+
+    internal static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent);
+        go.transform.position = new Vector3(x, y, 0);
+        return go;
+    }
+
+    internal static PlayerInput Input(GameObject go, string map)
+    {
+        var input = go.AddComponent<PlayerInput>();
+        input.actions = InputActionAsset.FromJson(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Input/Controls.inputactions")));
+        input.defaultActionMap = map;
+        return input;
+    }
+
+    // An enemy as its data asset holds it: the overworld prefab (child 0 its sprite, child 1 its feet) and the battle prefab.
+    internal static U_EnemyEncounterData Encounter(params string[] enemies)
+    {
+        var encounter = ScriptableObject.CreateInstance<U_EnemyEncounterData>();
+        foreach (string name in enemies)
+        {
+            var walker = Host.Prefab(name);
+            var sprite = new GameObject("Sprite");
+            sprite.transform.SetParent(walker.transform);
+            sprite.AddComponent<SpriteRenderer>();
+            sprite.AddComponent<Animator>();
+            new GameObject("Feet").transform.SetParent(walker.transform);
+            walker.transform.GetChild(1).localPosition = new Vector3(0, -0.5f, 0);
+            var fighter = Host.Prefab(name + "Fighter");
+            fighter.tag = "TopEnemy";
+            fighter.AddComponent<B_SingleEnemy>();
+            var data = ScriptableObject.CreateInstance<U_EnemyData>();
+            (data.overworldEnemyPrefab, data.battleEnemyPrefab) = (walker, fighter);
+            encounter.battleEnemies.Add(data);
+        }
+        return encounter;
+    }
+
+    static O_OverworldPhaseData Phase(int bg, int cutscene, params string[] enemies)
+    {
+        var phase = ScriptableObject.CreateInstance<O_OverworldPhaseData>();
+        (phase.bgPhase, phase.cutscene, phase.enemyEncounterData) = (bg, cutscene, Encounter(enemies));
+        return phase;
+    }
+
+    // The plain battle scenes the VS screen loads: a camera, and for the strategy screen the enemy party and its spawn points.
+    internal static void RegisterBattleScenes()
+    {
+        Host.Scene("StrategyMenuSoltemex", () =>
+        {
+            Obj("Main Camera");
+            Obj("EnemyParty").AddComponent<B_EnemyParty>();
+            for (int i = 1; i <= 4; i++) Obj("E_Spawn" + i, null, 4 + i, i % 2);
+        });
+        Host.Scene("FinalBattleSoltemexScreen1", () => Obj("Main Camera"));
+    }
+
+    // Overworld2 as the game's scene holds it (what the manager, the cutscenes, the VS screen and the background look up);
+    // loads it and runs its first frame.
+    internal static void OpenOverworld(O_OverworldPhaseData[] phases, List<Conversation> conversations = null)
+    {
+        RegisterBattleScenes();
+        Host.Scene("Overworld2", () =>
+        {
+            var save = Obj("DataPersistenceManager").AddComponent<U_DataPersistenceManager>();
+            save.fileName = "save.json";
+            Obj("BattleInfo").AddComponent<U_BattleInfo>();
+            Obj("CameraShakeManager").AddComponent<CameraShakeManager>();
+            Obj("Main Camera");
+
+            var partyObject = Obj("Party", null, 0, -2);
+            var party = partyObject.AddComponent<O_Party>();
+            Animator Member(string name, float x) => Obj(name, partyObject.transform, x, -2).AddComponent<Animator>();
+            (party.playerAnimator, party.warriorAnimator, party.mageAnimator, party.healerAnimator) =
+                (Member("Player", 0), Member("Warrior", -1), Member("Mage", -2), Member("Healer", -3));
+            (party.warrior, party.mage, party.healer) = (party.warriorAnimator.gameObject, party.mageAnimator.gameObject, party.healerAnimator.gameObject);
+            party.walkingSpeed = 5;
+            var partyCam = Obj("FollowPartyCam", partyObject.transform);
+
+            var bg = Obj("BG");
+            for (int p = 0; p < 2; p++)
+            {
+                var set = Obj("BGPhase" + p, bg.transform);
+                for (int i = 0; i < 6; i++) Obj("Layer" + i, set.transform);
+            }
+            var parallax = bg.AddComponent<O_ParallaxEffect>();
+            (parallax.followPartyCam, parallax.bg1Speed) = (partyCam, 0.5f);
+
+            var vsObject = Obj("VSScreen");
+            vsObject.tag = "VSScreen";
+            var locations = new[] { Obj("VSEnemyLocation1", vsObject.transform, 3), Obj("VSEnemyLocation2", vsObject.transform, 5) };
+            vsObject.AddComponent<CinemachineImpulseSource>();
+            var vs = vsObject.AddComponent<O_VSScreen>();
+            (vs.leftSlidingDoor, vs.rightSlidingDoor, vs.vsText) = (Obj("LeftDoor", vsObject.transform, -12), Obj("RightDoor", vsObject.transform, 12), Obj("VSText", vsObject.transform));
+            (vs.slidingDoorSpeed, vs.vsTextAnimationTime, vs.slidingDoorTimeClosedAfterVsTextAnimation) = (20, 0.5f, 0.5f);
+
+            var black = Obj("BlackScreen");
+            var fade = black.AddComponent<O_FadeToOrFromTransparency>();
+            (fade.sr, fade.fadeTime) = (black.AddComponent<SpriteRenderer>(), 0.5f);
+            var fog = Obj("Fog").AddComponent<FogEffect>();
+            fog.followPartyCam = partyCam;
+
+            var ui = Obj("UIDocument");
+            ui.AddComponent<UIDocument>().visualTreeAsset = Host.Uxml("UI/DialogueBox.uxml");
+            var dialogue = ui.AddComponent<DialogueManager>();
+
+            var cutsceneObject = Obj("Cutscenes");
+            Input(cutsceneObject, "Overworld");
+            var cutscenes = cutsceneObject.AddComponent<O_Cutscenes>();
+            (cutscenes.blackScreen, cutscenes.boss, cutscenes.fogEffect, cutscenes.partyScript, cutscenes.partyObject) = (black, Obj("Boss"), fog, party, partyObject);
+            (cutscenes.dialogueManager, cutscenes.conversations, cutscenes.vsScreen) = (dialogue, conversations ?? new List<Conversation>(), vs);
+            dialogue.cutscenesScript = cutscenes;
+
+            var noMoreContent = Obj("NoMoreContent");
+            noMoreContent.SetActive(false);
+            var finalBoss = Obj("FinalBoss");
+            finalBoss.AddComponent<SpriteRenderer>();
+            finalBoss.AddComponent<Animator>();
+            var manager = Obj("OverworldManager").AddComponent<O_OverworldManager>();
+            (manager.partyObject, manager.partyScript, manager.dataPersistenceManager, manager.cutsceneScript) = (partyObject, party, save, cutscenes);
+            (manager.noMoreContentMessage, manager.bgImages, manager.finalBoss, manager.enemyLocation1) = (noMoreContent, bg, finalBoss, Obj("EnemyLocation1", null, 10, -2));
+            (manager.vsScreenEnemyLocations, manager.overworldPhases) = (locations, phases);
+            (manager.partyDistanceToEnemy, manager.startWaitingTimeBeforeWalk, manager.waitingTimeAfterWalk) = (5, 0.5f, 0.5f);
+            vs.overworldManager = cutscenes.overworldManager = manager;
+        });
+        SceneManager.LoadScene("Overworld2");
+        Host.Frame();
+        Host.Frame();
+    }
+
+    static string Scene => SceneManager.GetActiveScene().name;
+
+    [Fact]
+    public void Journey_ShowsTheSavedPhase_WalksToTheEnemy_AndTheVSScreenLoadsItsBattle()
+    {
+        Save(new U_GameData { quest1 = 1 });
+        OpenOverworld(new[] { Phase(0, 0, "Hog"), Phase(1, 0, "Gnome", "Bee") });
+
+        var bg = GameObject.Find("BG").transform;
+        Assert.Equal(new[] { false, true }, new[] { bg.GetChild(0).gameObject.activeSelf, bg.GetChild(1).gameObject.activeSelf });
+        Assert.True(GameObject.Find("Gnome(Clone)").transform.position == new Vector3(10, -1.5f, 0));
+        var vs = GameObject.Find("VSScreen").GetComponent<O_VSScreen>();
+        Assert.Equal(new[] { "Gnome(Clone)", "Bee(Clone)" }, vs.overworldManager.vsScreenEnemyLocations.Select(l => l.transform.GetChild(0).name));
+        Assert.Equal("UIObjects", vs.overworldManager.vsScreenEnemyLocations[1].GetComponentInChildren<SpriteRenderer>().sortingLayerName);
+
+        var party = Object.FindObjectOfType<O_Party>();
+        RunUntil(() => party.isWalking);
+        RunUntil(() => !party.isWalking);
+        Assert.InRange(party.DistanceTraveled(), 5f, 5.2f);
+        Assert.Equal(-party.DistanceTraveled() * 0.5f, bg.GetChild(1).GetChild(0).position.x, 3);
+        Assert.False(vs.vsText.activeSelf);
+
+        RunUntil(() => vs.vsText.activeSelf);
+        Assert.Equal(1, vs.GetComponent<CinemachineImpulseSource>().impulseCount);
+        Assert.True(vs.rightSlidingDoor.transform.localPosition.x == 0);
+        RunUntil(() => Scene == "StrategyMenuSoltemex");
+        Host.Frame();
+        Assert.Equal(2, GameObject.Find("EnemyParty").GetComponent<B_EnemyParty>().startingAmountOfEnemies);
+        Assert.True(GameObject.Find("BeeFighter(Clone)").transform.position == GameObject.Find("E_Spawn2").transform.position);
+
+        var (left, right) = (vs.leftSlidingDoor.transform, vs.rightSlidingDoor.transform);
+        RunUntil(() => GameObject.Find("VSScreen") == null);
+        Assert.True(right.localPosition.x >= 12 && left.localPosition.x <= -11, $"{left.localPosition} {right.localPosition}");
+        Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
+    public void AtProgress8_TheFinalBossStandsOnTheVSScreen_AndItsSceneLoads()
+    {
+        Save(new U_GameData { quest1 = 8 });
+        OpenOverworld(Enumerable.Repeat(Phase(1, 0, "Gnome"), 9).ToArray());
+
+        var boss = GameObject.Find("FinalBoss").transform;
+        Assert.Equal("VSEnemyLocation1", boss.parent.name);
+        Assert.True(boss.position == boss.parent.position);
+        Assert.Equal(0, GameObject.Find("VSScreen/VSEnemyLocation2").transform.childCount);
+        RunUntil(() => Scene == "FinalBattleSoltemexScreen1");
+    }
+
+    [Fact]
+    public void PastTheLastPhase_TheNoMoreContentMessageShows_AndTheJourneyStays()
+    {
+        Save(new U_GameData { quest1 = 2 });
+        OpenOverworld(new[] { Phase(0, 0, "Hog"), Phase(1, 0, "Gnome") });
+        Host.Run(5);
+
+        Assert.NotNull(GameObject.Find("NoMoreContent"));
+        Assert.Null(GameObject.Find("BG"));
+        Assert.Equal(0, Object.FindObjectOfType<O_Party>().DistanceTraveled());
+        Assert.Equal("Overworld2", Scene);
+    }
+
+    [Fact]
+    public void AfterFirstBattleCutscene_JumpReadsTheConversation_ThenThePartyWalksOn()
+    {
+        Save(new U_GameData { quest1 = 1 });
+        var talk = DialogueTests.Convo(("Red", "We won."), ("Blue", "Onward!"));
+        OpenOverworld(new[] { Phase(0, 0, "Hog"), Phase(1, 2, "Gnome") }, new List<Conversation> { null, null, talk });
+        var input = GameObject.Find("Cutscenes").GetComponent<PlayerInput>();
+        var root = GameObject.Find("UIDocument").GetComponent<UIDocument>().rootVisualElement;
+        var party = Object.FindObjectOfType<O_Party>();
+
+        RunUntil(() => root.Q("V_DialogueBox").visible);
+        Assert.Equal("Red", root.Q<Label>("T_Name").text);
+        Host.Run(1);
+        Host.Send(input, "Jump");
+        Host.Run(1);
+        Assert.Equal("Blue", root.Q<Label>("T_Name").text);
+        Assert.False(party.isWalking);
+        Host.Send(input, "Jump");
+        Host.Frame();
+        Assert.False(root.Q("V_DialogueBox").visible);
+        RunUntil(() => party.isWalking, 1);
+    }
+
+    [Fact]
+    public void WalkOffCutscene_SavesTheNextPhase_AndReloadsOverworld2()
+    {
+        OpenOverworld(new[] { Phase(0, 6, "Hog"), Phase(1, 0, "Gnome") });
+        var manager = Object.FindObjectOfType<O_OverworldManager>();
+        var leader = manager.partyScript.playerAnimator.transform;
+        Host.Frame();
+        Assert.False(manager.instatiatedEnemyOnTheRoad.activeSelf);
+
+        RunUntil(() => manager.partyScript.walkOffScreen);
+        float stopped = leader.position.x;
+        RunUntil(() => Object.FindObjectOfType<O_OverworldManager>() != manager);
+        Assert.True(leader.position.x > stopped + 5);
+        Assert.Equal(1, Saved().quest1);
+        Host.Frame();
+        Assert.Equal(1, Object.FindObjectOfType<O_OverworldManager>().gameProgress);
+        Assert.True(GameObject.Find("BG").transform.GetChild(1).gameObject.activeSelf);
+        RunUntil(() => Scene == "StrategyMenuSoltemex");
+        Assert.NotNull(GameObject.Find("GnomeFighter(Clone)"));
+    }
+}
