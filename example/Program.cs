@@ -1,0 +1,127 @@
+// The host's part for the game's first scene, as the Unity player would do it: the scene "Overworld2" with the objects its
+// scripts look up, a plain "StrategyMenuSoltemex", and frames until the strategy screen has loaded with the encounter's enemies.
+using System;
+using System.IO;
+using System.Linq;
+using Cinemachine;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityStandIn;
+
+static class Example
+{
+    static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent);
+        go.transform.position = new Vector3(x, y, 0);
+        return go;
+    }
+
+    // One enemy as its data asset holds it: the overworld prefab (child 0 its sprite, child 1 its feet) and the battle prefab.
+    static U_EnemyData Enemy(string name)
+    {
+        var walker = Host.Prefab(name);
+        var sprite = Obj("Sprite", walker.transform);
+        sprite.AddComponent<SpriteRenderer>();
+        sprite.AddComponent<Animator>();
+        Obj("Feet", walker.transform, 0, -0.5f);
+        var fighter = Host.Prefab(name + "Fighter");
+        fighter.tag = "TopEnemy";
+        fighter.AddComponent<B_SingleEnemy>().enemyName = name;
+        var data = ScriptableObject.CreateInstance<U_EnemyData>();
+        (data.overworldEnemyPrefab, data.battleEnemyPrefab) = (walker, fighter);
+        return data;
+    }
+
+    static void BuildOverworld()
+    {
+        var encounter = ScriptableObject.CreateInstance<U_EnemyEncounterData>();
+        encounter.battleEnemies.Add(Enemy("Gnome"));
+        encounter.battleEnemies.Add(Enemy("Bee"));
+        var phase = ScriptableObject.CreateInstance<O_OverworldPhaseData>();
+        phase.enemyEncounterData = encounter;
+
+        var save = Obj("DataPersistenceManager").AddComponent<U_DataPersistenceManager>();
+        save.fileName = "save.json";
+        Obj("BattleInfo").AddComponent<U_BattleInfo>();
+        Obj("CameraShakeManager").AddComponent<CameraShakeManager>();
+        Obj("Main Camera");
+
+        var partyObject = Obj("Party", null, 0, -2);
+        var party = partyObject.AddComponent<O_Party>();
+        Animator Member(string name, float x) => Obj(name, partyObject.transform, x, -2).AddComponent<Animator>();
+        (party.playerAnimator, party.warriorAnimator, party.mageAnimator, party.healerAnimator) =
+            (Member("Player", 0), Member("Warrior", -1), Member("Mage", -2), Member("Healer", -3));
+        (party.warrior, party.mage, party.healer) = (party.warriorAnimator.gameObject, party.mageAnimator.gameObject, party.healerAnimator.gameObject);
+        party.walkingSpeed = 5;
+
+        var bg = Obj("BG");
+        var layers = Obj("BGPhase0", bg.transform);
+        for (int i = 0; i < 6; i++) Obj("Layer" + i, layers.transform);
+        bg.AddComponent<O_ParallaxEffect>().followPartyCam = Obj("FollowPartyCam", partyObject.transform);
+
+        var vsObject = Obj("VSScreen");
+        vsObject.tag = "VSScreen";
+        var locations = new[] { Obj("VSEnemyLocation1", vsObject.transform, 3), Obj("VSEnemyLocation2", vsObject.transform, 5) };
+        vsObject.AddComponent<CinemachineImpulseSource>();
+        var vs = vsObject.AddComponent<O_VSScreen>();
+        (vs.leftSlidingDoor, vs.rightSlidingDoor, vs.vsText) = (Obj("LeftDoor", vsObject.transform, -12), Obj("RightDoor", vsObject.transform, 12), Obj("VSText", vsObject.transform));
+        (vs.slidingDoorSpeed, vs.vsTextAnimationTime, vs.slidingDoorTimeClosedAfterVsTextAnimation) = (20, 0.5f, 0.5f);
+
+        var black = Obj("BlackScreen");
+        var fade = black.AddComponent<O_FadeToOrFromTransparency>();
+        (fade.sr, fade.fadeTime) = (black.AddComponent<SpriteRenderer>(), 0.5f);
+
+        var cutsceneObject = Obj("Cutscenes");
+        var input = cutsceneObject.AddComponent<PlayerInput>();
+        input.actions = InputActionAsset.FromJson(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Input/Controls.inputactions")));
+        input.defaultActionMap = "Overworld";
+        var cutscenes = cutsceneObject.AddComponent<O_Cutscenes>();
+        (cutscenes.blackScreen, cutscenes.boss, cutscenes.partyScript, cutscenes.partyObject, cutscenes.vsScreen) = (black, Obj("Boss"), party, partyObject, vs);
+
+        var noMoreContent = Obj("NoMoreContent");
+        noMoreContent.SetActive(false);
+        var manager = Obj("OverworldManager").AddComponent<O_OverworldManager>();
+        (manager.partyObject, manager.partyScript, manager.dataPersistenceManager, manager.cutsceneScript) = (partyObject, party, save, cutscenes);
+        (manager.noMoreContentMessage, manager.bgImages, manager.enemyLocation1) = (noMoreContent, bg, Obj("EnemyLocation1", null, 10, -2));
+        (manager.vsScreenEnemyLocations, manager.overworldPhases) = (locations, new[] { phase });
+        (manager.partyDistanceToEnemy, manager.startWaitingTimeBeforeWalk, manager.waitingTimeAfterWalk) = (5, 0.5f, 0.5f);
+        vs.overworldManager = cutscenes.overworldManager = manager;
+    }
+
+    static void Main()
+    {
+        Host.Reset();
+        Host.DataPath = Path.Combine(Path.GetTempPath(), "ProgramExample");
+        File.Delete(Path.Combine(Host.DataPath, "save.json"));
+        Host.Scene("Overworld2", BuildOverworld);
+        Host.Scene("StrategyMenuSoltemex", () =>
+        {
+            Obj("Main Camera");
+            Obj("EnemyParty").AddComponent<B_EnemyParty>();
+            for (int i = 1; i <= 4; i++) Obj("E_Spawn" + i, null, 4 + i, i % 2);
+        });
+
+        SceneManager.LoadScene("Overworld2");
+        Host.Frame();
+        string seen = null;
+        while (Time.realtimeSinceStartup < 30)
+        {
+            Host.Frame();
+            var party = UnityEngine.Object.FindObjectOfType<O_Party>();
+            var vs = UnityEngine.Object.FindObjectOfType<O_VSScreen>();
+            var enemyParty = UnityEngine.Object.FindObjectOfType<B_EnemyParty>();
+            string now = "scene " + SceneManager.GetActiveScene().name;
+            if (party != null) now += party.isWalking ? ", the party walks" : $", the party stands {party.DistanceTraveled():0.0} units on";
+            if (vs != null && vs.vsText.activeSelf) now += ", VS screen: doors closed, VS shown";
+            if (enemyParty != null) now += ", enemies to fight: " + string.Join(", ", GameObject.FindGameObjectsWithTag("TopEnemy")
+                .Select(e => e.GetComponent<B_SingleEnemy>().enemyName + " at " + e.transform.position));
+            if (now != seen) Console.WriteLine($"[{Time.realtimeSinceStartup:0.00} s] {seen = now}");
+            if (enemyParty != null && enemyParty.startingAmountOfEnemies > 0) return;
+        }
+        Console.WriteLine("The strategy screen did not load.");
+        Environment.Exit(1);
+    }
+}
