@@ -1,17 +1,19 @@
 // The host's part for the game's first scene, as the Unity player would do it: the scene "Overworld2" with the objects its
 // scripts look up, a plain "StrategyMenuSoltemex", and frames until the strategy screen has loaded with the encounter's enemies.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Cinemachine;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
+using UnityEngine.UIElements;
 using UnityStandIn;
 
-static class Example
+public static class Example
 {
-    static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0)
+    public static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent);
@@ -19,30 +21,41 @@ static class Example
         return go;
     }
 
-    // One enemy as its data asset holds it: the overworld prefab (child 0 its sprite, child 1 its feet) and the battle prefab.
-    static U_EnemyData Enemy(string name)
+    public static PlayerInput Input(GameObject go, string map)
     {
-        var walker = Host.Prefab(name);
-        var sprite = Obj("Sprite", walker.transform);
-        sprite.AddComponent<SpriteRenderer>();
-        sprite.AddComponent<Animator>();
-        Obj("Feet", walker.transform, 0, -0.5f);
-        var fighter = Host.Prefab(name + "Fighter");
-        fighter.tag = "TopEnemy";
-        fighter.AddComponent<B_SingleEnemy>().enemyName = name;
-        var data = ScriptableObject.CreateInstance<U_EnemyData>();
-        (data.overworldEnemyPrefab, data.battleEnemyPrefab) = (walker, fighter);
-        return data;
+        var input = go.AddComponent<PlayerInput>();
+        input.actions = InputActionAsset.FromJson(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Input/Controls.inputactions")));
+        input.defaultActionMap = map;
+        return input;
     }
 
-    static void BuildOverworld()
+    // A phase as its data asset holds it; each enemy with its overworld prefab (child 0 its sprite, child 1 its feet)
+    // and its battle prefab.
+    public static O_OverworldPhaseData Phase(int bgPhase, int cutscene, params string[] enemies)
     {
         var encounter = ScriptableObject.CreateInstance<U_EnemyEncounterData>();
-        encounter.battleEnemies.Add(Enemy("Gnome"));
-        encounter.battleEnemies.Add(Enemy("Bee"));
+        foreach (string name in enemies)
+        {
+            var walker = Host.Prefab(name);
+            var sprite = Obj("Sprite", walker.transform);
+            sprite.AddComponent<SpriteRenderer>();
+            sprite.AddComponent<Animator>();
+            Obj("Feet", walker.transform, 0, -0.5f);
+            var fighter = Host.Prefab(name + "Fighter");
+            fighter.tag = "TopEnemy";
+            fighter.AddComponent<B_SingleEnemy>().enemyName = name;
+            var data = ScriptableObject.CreateInstance<U_EnemyData>();
+            (data.overworldEnemyPrefab, data.battleEnemyPrefab) = (walker, fighter);
+            encounter.battleEnemies.Add(data);
+        }
         var phase = ScriptableObject.CreateInstance<O_OverworldPhaseData>();
-        phase.enemyEncounterData = encounter;
+        (phase.bgPhase, phase.cutscene, phase.enemyEncounterData) = (bgPhase, cutscene, encounter);
+        return phase;
+    }
 
+    // Overworld2: what the manager, the cutscenes, the VS screen, the dialogue and the background look up.
+    public static void Overworld2(O_OverworldPhaseData[] phases, List<Conversation> conversations)
+    {
         var save = Obj("DataPersistenceManager").AddComponent<U_DataPersistenceManager>();
         save.fileName = "save.json";
         Obj("BattleInfo").AddComponent<U_BattleInfo>();
@@ -56,11 +69,16 @@ static class Example
             (Member("Player", 0), Member("Warrior", -1), Member("Mage", -2), Member("Healer", -3));
         (party.warrior, party.mage, party.healer) = (party.warriorAnimator.gameObject, party.mageAnimator.gameObject, party.healerAnimator.gameObject);
         party.walkingSpeed = 5;
+        var partyCam = Obj("FollowPartyCam", partyObject.transform);
 
         var bg = Obj("BG");
-        var layers = Obj("BGPhase0", bg.transform);
-        for (int i = 0; i < 6; i++) Obj("Layer" + i, layers.transform);
-        bg.AddComponent<O_ParallaxEffect>().followPartyCam = Obj("FollowPartyCam", partyObject.transform);
+        for (int p = 0; p <= phases.Max(phase => phase.bgPhase); p++)
+        {
+            var set = Obj("BGPhase" + p, bg.transform);
+            for (int i = 0; i < 6; i++) Obj("Layer" + i, set.transform);
+        }
+        var parallax = bg.AddComponent<O_ParallaxEffect>();
+        (parallax.followPartyCam, parallax.bg1Speed) = (partyCam, 0.5f);
 
         var vsObject = Obj("VSScreen");
         vsObject.tag = "VSScreen";
@@ -73,22 +91,39 @@ static class Example
         var black = Obj("BlackScreen");
         var fade = black.AddComponent<O_FadeToOrFromTransparency>();
         (fade.sr, fade.fadeTime) = (black.AddComponent<SpriteRenderer>(), 0.5f);
+        var fog = Obj("Fog").AddComponent<FogEffect>();
+        fog.followPartyCam = partyCam;
+
+        var ui = Obj("UIDocument");
+        ui.AddComponent<UIDocument>().visualTreeAsset = Host.Uxml("UI/DialogueBox.uxml");
+        var dialogue = ui.AddComponent<DialogueManager>();
 
         var cutsceneObject = Obj("Cutscenes");
-        var input = cutsceneObject.AddComponent<PlayerInput>();
-        input.actions = InputActionAsset.FromJson(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Input/Controls.inputactions")));
-        input.defaultActionMap = "Overworld";
+        Input(cutsceneObject, "Overworld");
         var cutscenes = cutsceneObject.AddComponent<O_Cutscenes>();
-        (cutscenes.blackScreen, cutscenes.boss, cutscenes.partyScript, cutscenes.partyObject, cutscenes.vsScreen) = (black, Obj("Boss"), party, partyObject, vs);
+        (cutscenes.blackScreen, cutscenes.boss, cutscenes.fogEffect, cutscenes.partyScript, cutscenes.partyObject) = (black, Obj("Boss"), fog, party, partyObject);
+        (cutscenes.dialogueManager, cutscenes.conversations, cutscenes.vsScreen) = (dialogue, conversations, vs);
+        dialogue.cutscenesScript = cutscenes;
 
         var noMoreContent = Obj("NoMoreContent");
         noMoreContent.SetActive(false);
+        var finalBoss = Obj("FinalBoss");
+        finalBoss.AddComponent<SpriteRenderer>();
+        finalBoss.AddComponent<Animator>();
         var manager = Obj("OverworldManager").AddComponent<O_OverworldManager>();
         (manager.partyObject, manager.partyScript, manager.dataPersistenceManager, manager.cutsceneScript) = (partyObject, party, save, cutscenes);
-        (manager.noMoreContentMessage, manager.bgImages, manager.enemyLocation1) = (noMoreContent, bg, Obj("EnemyLocation1", null, 10, -2));
-        (manager.vsScreenEnemyLocations, manager.overworldPhases) = (locations, new[] { phase });
+        (manager.noMoreContentMessage, manager.bgImages, manager.finalBoss, manager.enemyLocation1) = (noMoreContent, bg, finalBoss, Obj("EnemyLocation1", null, 10, -2));
+        (manager.vsScreenEnemyLocations, manager.overworldPhases) = (locations, phases);
         (manager.partyDistanceToEnemy, manager.startWaitingTimeBeforeWalk, manager.waitingTimeAfterWalk) = (5, 0.5f, 0.5f);
         vs.overworldManager = cutscenes.overworldManager = manager;
+    }
+
+    // The strategy screen as the VS screen and the battle info find it: a camera, the enemy party and its spawn points.
+    public static void StrategyMenuSoltemex()
+    {
+        Obj("Main Camera");
+        Obj("EnemyParty").AddComponent<B_EnemyParty>();
+        for (int i = 1; i <= 4; i++) Obj("E_Spawn" + i, null, 4 + i, i % 2);
     }
 
     static void Main()
@@ -96,13 +131,8 @@ static class Example
         Host.Reset();
         Host.DataPath = Path.Combine(Path.GetTempPath(), "ProgramExample");
         File.Delete(Path.Combine(Host.DataPath, "save.json"));
-        Host.Scene("Overworld2", BuildOverworld);
-        Host.Scene("StrategyMenuSoltemex", () =>
-        {
-            Obj("Main Camera");
-            Obj("EnemyParty").AddComponent<B_EnemyParty>();
-            for (int i = 1; i <= 4; i++) Obj("E_Spawn" + i, null, 4 + i, i % 2);
-        });
+        Host.Scene("Overworld2", () => Overworld2(new[] { Phase(0, 0, "Gnome", "Bee") }, new List<Conversation>()));
+        Host.Scene("StrategyMenuSoltemex", StrategyMenuSoltemex);
 
         SceneManager.LoadScene("Overworld2");
         Host.Frame();

@@ -31,136 +31,28 @@ public class OverworldTests
         }
     }
 
-    internal static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent);
-        go.transform.position = new Vector3(x, y, 0);
-        return go;
-    }
+    internal static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0) => Example.Obj(name, parent, x, y);
+    internal static PlayerInput Input(GameObject go, string map) => Example.Input(go, map);
+    internal static U_EnemyEncounterData Encounter(params string[] enemies) => Example.Phase(0, 0, enemies).enemyEncounterData;
 
-    internal static PlayerInput Input(GameObject go, string map)
-    {
-        var input = go.AddComponent<PlayerInput>();
-        input.actions = InputActionAsset.FromJson(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Input/Controls.inputactions")));
-        input.defaultActionMap = map;
-        return input;
-    }
-
-    // An enemy as its data asset holds it: the overworld prefab (child 0 its sprite, child 1 its feet) and the battle prefab.
-    internal static U_EnemyEncounterData Encounter(params string[] enemies)
-    {
-        var encounter = ScriptableObject.CreateInstance<U_EnemyEncounterData>();
-        foreach (string name in enemies)
-        {
-            var walker = Host.Prefab(name);
-            var sprite = new GameObject("Sprite");
-            sprite.transform.SetParent(walker.transform);
-            sprite.AddComponent<SpriteRenderer>();
-            sprite.AddComponent<Animator>();
-            new GameObject("Feet").transform.SetParent(walker.transform);
-            walker.transform.GetChild(1).localPosition = new Vector3(0, -0.5f, 0);
-            var fighter = Host.Prefab(name + "Fighter");
-            fighter.tag = "TopEnemy";
-            fighter.AddComponent<B_SingleEnemy>();
-            var data = ScriptableObject.CreateInstance<U_EnemyData>();
-            (data.overworldEnemyPrefab, data.battleEnemyPrefab) = (walker, fighter);
-            encounter.battleEnemies.Add(data);
-        }
-        return encounter;
-    }
-
-    static O_OverworldPhaseData Phase(int bg, int cutscene, params string[] enemies)
-    {
-        var phase = ScriptableObject.CreateInstance<O_OverworldPhaseData>();
-        (phase.bgPhase, phase.cutscene, phase.enemyEncounterData) = (bg, cutscene, Encounter(enemies));
-        return phase;
-    }
-
-    // The plain battle scenes the VS screen loads: a camera, and for the strategy screen the enemy party and its spawn points.
+    // The plain battle scenes the VS screen loads.
     internal static void RegisterBattleScenes()
     {
-        Host.Scene("StrategyMenuSoltemex", () =>
-        {
-            Obj("Main Camera");
-            Obj("EnemyParty").AddComponent<B_EnemyParty>();
-            for (int i = 1; i <= 4; i++) Obj("E_Spawn" + i, null, 4 + i, i % 2);
-        });
+        Host.Scene("StrategyMenuSoltemex", Example.StrategyMenuSoltemex);
         Host.Scene("FinalBattleSoltemexScreen1", () => Obj("Main Camera"));
     }
 
-    // Overworld2 as the game's scene holds it (what the manager, the cutscenes, the VS screen and the background look up);
-    // loads it and runs its first frame.
+    // Overworld2 as the game's scene holds it (see example/); loads it and runs its first frame.
     internal static void OpenOverworld(O_OverworldPhaseData[] phases, List<Conversation> conversations = null)
     {
         RegisterBattleScenes();
-        Host.Scene("Overworld2", () =>
-        {
-            var save = Obj("DataPersistenceManager").AddComponent<U_DataPersistenceManager>();
-            save.fileName = "save.json";
-            Obj("BattleInfo").AddComponent<U_BattleInfo>();
-            Obj("CameraShakeManager").AddComponent<CameraShakeManager>();
-            Obj("Main Camera");
-
-            var partyObject = Obj("Party", null, 0, -2);
-            var party = partyObject.AddComponent<O_Party>();
-            Animator Member(string name, float x) => Obj(name, partyObject.transform, x, -2).AddComponent<Animator>();
-            (party.playerAnimator, party.warriorAnimator, party.mageAnimator, party.healerAnimator) =
-                (Member("Player", 0), Member("Warrior", -1), Member("Mage", -2), Member("Healer", -3));
-            (party.warrior, party.mage, party.healer) = (party.warriorAnimator.gameObject, party.mageAnimator.gameObject, party.healerAnimator.gameObject);
-            party.walkingSpeed = 5;
-            var partyCam = Obj("FollowPartyCam", partyObject.transform);
-
-            var bg = Obj("BG");
-            for (int p = 0; p < 2; p++)
-            {
-                var set = Obj("BGPhase" + p, bg.transform);
-                for (int i = 0; i < 6; i++) Obj("Layer" + i, set.transform);
-            }
-            var parallax = bg.AddComponent<O_ParallaxEffect>();
-            (parallax.followPartyCam, parallax.bg1Speed) = (partyCam, 0.5f);
-
-            var vsObject = Obj("VSScreen");
-            vsObject.tag = "VSScreen";
-            var locations = new[] { Obj("VSEnemyLocation1", vsObject.transform, 3), Obj("VSEnemyLocation2", vsObject.transform, 5) };
-            vsObject.AddComponent<CinemachineImpulseSource>();
-            var vs = vsObject.AddComponent<O_VSScreen>();
-            (vs.leftSlidingDoor, vs.rightSlidingDoor, vs.vsText) = (Obj("LeftDoor", vsObject.transform, -12), Obj("RightDoor", vsObject.transform, 12), Obj("VSText", vsObject.transform));
-            (vs.slidingDoorSpeed, vs.vsTextAnimationTime, vs.slidingDoorTimeClosedAfterVsTextAnimation) = (20, 0.5f, 0.5f);
-
-            var black = Obj("BlackScreen");
-            var fade = black.AddComponent<O_FadeToOrFromTransparency>();
-            (fade.sr, fade.fadeTime) = (black.AddComponent<SpriteRenderer>(), 0.5f);
-            var fog = Obj("Fog").AddComponent<FogEffect>();
-            fog.followPartyCam = partyCam;
-
-            var ui = Obj("UIDocument");
-            ui.AddComponent<UIDocument>().visualTreeAsset = Host.Uxml("UI/DialogueBox.uxml");
-            var dialogue = ui.AddComponent<DialogueManager>();
-
-            var cutsceneObject = Obj("Cutscenes");
-            Input(cutsceneObject, "Overworld");
-            var cutscenes = cutsceneObject.AddComponent<O_Cutscenes>();
-            (cutscenes.blackScreen, cutscenes.boss, cutscenes.fogEffect, cutscenes.partyScript, cutscenes.partyObject) = (black, Obj("Boss"), fog, party, partyObject);
-            (cutscenes.dialogueManager, cutscenes.conversations, cutscenes.vsScreen) = (dialogue, conversations ?? new List<Conversation>(), vs);
-            dialogue.cutscenesScript = cutscenes;
-
-            var noMoreContent = Obj("NoMoreContent");
-            noMoreContent.SetActive(false);
-            var finalBoss = Obj("FinalBoss");
-            finalBoss.AddComponent<SpriteRenderer>();
-            finalBoss.AddComponent<Animator>();
-            var manager = Obj("OverworldManager").AddComponent<O_OverworldManager>();
-            (manager.partyObject, manager.partyScript, manager.dataPersistenceManager, manager.cutsceneScript) = (partyObject, party, save, cutscenes);
-            (manager.noMoreContentMessage, manager.bgImages, manager.finalBoss, manager.enemyLocation1) = (noMoreContent, bg, finalBoss, Obj("EnemyLocation1", null, 10, -2));
-            (manager.vsScreenEnemyLocations, manager.overworldPhases) = (locations, phases);
-            (manager.partyDistanceToEnemy, manager.startWaitingTimeBeforeWalk, manager.waitingTimeAfterWalk) = (5, 0.5f, 0.5f);
-            vs.overworldManager = cutscenes.overworldManager = manager;
-        });
+        Host.Scene("Overworld2", () => Example.Overworld2(phases, conversations ?? new List<Conversation>()));
         SceneManager.LoadScene("Overworld2");
         Host.Frame();
         Host.Frame();
     }
+
+    static O_OverworldPhaseData Phase(int bg, int cutscene, params string[] enemies) => Example.Phase(bg, cutscene, enemies);
 
     static string Scene => SceneManager.GetActiveScene().name;
 
