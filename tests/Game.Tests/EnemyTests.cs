@@ -1,0 +1,394 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityStandIn;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class EnemyTests : IDisposable
+{
+    public EnemyTests() => Host.Reset();
+
+    public void Dispose() => Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception") || l.StartsWith("Error"));
+
+    static GameObject Obj(string name, float x = 0, float y = 0, Transform parent = null, string tag = "Untagged")
+    {
+        var go = new GameObject(name) { tag = tag };
+        go.transform.SetParent(parent);
+        go.transform.position = new Vector3(x, y, 0);
+        return go;
+    }
+
+    static void Set(object o, params (string field, object value)[] fields)
+    {
+        foreach (var (field, value) in fields) o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
+    }
+
+    static float PartyHealth() => Object.FindObjectsOfType<B_PartyMember>().Sum(m => m.currentHealth);
+
+    static int Active(string name) => Object.FindObjectsOfType<Transform>().Count(t => t.name == name);
+
+    // The battle around the attacks: the enemy party, and the party they hurt through the player they touch.
+    static GameObject Battle(int enrage = 0)
+    {
+        new GameObject("Sfx").AddComponent<SfxManager>();
+        var popup = Host.Prefab("DamagePopup");
+        popup.AddComponent<TextMeshPro>();
+        popup.AddComponent<B_DamagePopup>();
+        var assets = new GameObject("Assets").AddComponent<B_AssetHandler>();
+        assets.damagePopup = assets.swordSlash = assets.healingEffect = assets.spellEffect = popup;
+        new GameObject("Effects").AddComponent<B_EffectHandler>();
+        new GameObject("OrbHandler").AddComponent<B_OrbHandler>().numberOfOrbsToFillATBMeter = 10;
+        new GameObject("EnemyParty").AddComponent<B_EnemyParty>().enrageMeter = enrage;
+        var party = new GameObject("PlayerParty");
+        foreach (var (color, type) in new[] { ("Red", typeof(B_CharRed)), ("Green", typeof(B_CharGreen)), ("Blue", typeof(B_CharBlue)) })
+        {
+            new GameObject(color + "HealthBar").AddComponent<SpriteRenderer>();
+            var m = Obj(color + "Member", parent: party.transform);
+            for (int i = 0; i < 3; i++) Obj("Part", parent: m.transform);
+            m.transform.GetChild(0).gameObject.AddComponent<TextMeshPro>();
+            m.transform.GetChild(2).gameObject.AddComponent<Animator>();
+            var member = (B_PartyMember)m.AddComponent(type);
+            member.maxHealth = member.currentHealth = 100;
+        }
+        party.AddComponent<B_PlayerParty>();
+        new GameObject("ATBar");
+        new GameObject("Icons").AddComponent<B_PlayerIconHandler>();
+        new GameObject("TacticalMenu").AddComponent<B_TacticalMenu>();
+        var player = Obj("Player", tag: "Player");
+        player.layer = 10; // Player
+        player.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        player.AddComponent<BoxCollider2D>();
+        player.AddComponent<SpriteRenderer>();
+        var clouds = Obj("Clouds", parent: player.transform);
+        clouds.AddComponent<Animator>();
+        var p = player.AddComponent<B_Player>();
+        Set(p, ("rigTransform", player.transform), ("clouds", clouds.AddComponent<ParticleSystem>()));
+        p.invulnerable = false;
+        return player;
+    }
+
+    static B_SpawnerLocation Location(string side, float x, float y)
+    {
+        var location = Obj(side, x, y, tag: side).AddComponent<B_SpawnerLocation>();
+        location.occupiedTime = 4;
+        return location;
+    }
+
+    static B_E_AbilityHandler Enemy(string name, GameObject spawner)
+    {
+        var enemy = Obj(name, tag: "TopEnemy").AddComponent<B_SingleEnemy>();
+        enemy.enemyName = name;
+        var handler = enemy.gameObject.AddComponent<B_E_AbilityHandler>();
+        (handler.spawnFromTop, handler.ProjectileSpawner) = (true, spawner);
+        return handler;
+    }
+
+    [Fact]
+    public void AbilityHandler_CopiesItsSpawnerToItsSides_AndFiresAtAFreeLocationEachInterval_WhileAlive()
+    {
+        B_SpawnerLocation top = null, bottom = null, left = null;
+        B_E_AbilityHandler deer = null;
+        Host.Build(() =>
+        {
+            Battle();
+            (top, bottom, left) = (Location("E_SpawnerTop", 0, 5), Location("E_SpawnerBottom", 0, -5), Location("E_SpawnerLeft", -9, 0));
+            (top.parallelSpawnpoints, bottom.parallelSpawnpoints) = (new() { bottom }, new() { top });
+            deer = Enemy("Deer", Host.Prefab("DeerSpawner"));
+            deer.spawnFromLeft = true;
+        });
+        Host.Frame();
+        var copies = new[] { top, left }.Select(l => l.transform.GetChild(0).gameObject).ToArray();
+        Assert.Equal(0, bottom.transform.childCount);
+        Assert.Equal(new[] { 1f, -8f }, copies.Select(c => c.transform.position.x)); // a deer runs in from one unit further
+        Assert.Single(copies, c => c.activeSelf);
+        Assert.True(top.isOccupied != left.isOccupied && top.isOccupied == bottom.isOccupied);
+
+        Host.Run(2.6f);
+        Assert.All(copies, c => Assert.True(c.activeSelf));
+        Assert.True(top.isOccupied && bottom.isOccupied && left.isOccupied);
+
+        deer.GetComponent<B_SingleEnemy>().isDead = true;
+        foreach (var c in copies) c.SetActive(false);
+        Host.Run(8f);
+        Assert.True(!top.isOccupied && !bottom.isOccupied && !left.isOccupied);
+        Assert.All(copies, c => Assert.False(c.activeSelf));
+    }
+
+    [Fact]
+    public void AbilityHandler_EnragedBird_TakesTurnsWithItsAdditionalSpawner()
+    {
+        B_SpawnerLocation top = null;
+        Host.Build(() =>
+        {
+            Battle(1);
+            top = Location("E_SpawnerTop", 0, 5);
+            top.occupiedTime = 1;
+            var bird = Enemy("Bird", Host.Prefab("Feathers"));
+            (bird.attackInterval, bird.additionalProjectileSpawner) = (4, Host.Prefab("ButtFeathers"));
+        });
+        Host.Frame();
+        GameObject feathers = top.transform.GetChild(0).gameObject, butt = top.transform.GetChild(1).gameObject;
+        Assert.Equal((true, false), (feathers.activeSelf, butt.activeSelf));
+        feathers.SetActive(false);
+        Host.Run(4.6f);
+        Assert.Equal((false, true), (feathers.activeSelf, butt.activeSelf));
+        butt.SetActive(false);
+        Host.Run(4.5f);
+        Assert.Equal((true, false), (feathers.activeSelf, butt.activeSelf));
+    }
+
+    static B_DeerSpawn Deer(float speed)
+    {
+        var deer = Obj("DeerSpawner");
+        deer.AddComponent<SpriteRenderer>();
+        deer.AddComponent<AudioSource>();
+        deer.AddComponent<BoxCollider2D>().isTrigger = true;
+        for (int i = 0; i < 4; i++)
+        {
+            var part = Obj(i == 0 ? "Body" : "Shard", parent: deer.transform);
+            if (i > 0) part.AddComponent<Rigidbody2D>().simulated = false;
+            part.SetActive(i == 0);
+        }
+        var d = deer.AddComponent<B_DeerSpawn>();
+        (d.moveSpeed, d.turnBackAcceleration, d.amountOfDamage) = (speed, 1, 10);
+        Set(d, ("explosionForce", 1f));
+        return d;
+    }
+
+    [Fact]
+    public void Deer_RunsAcrossHurtingThePlayerItMeets_AndIsGoneAfter24Units()
+    {
+        B_DeerSpawn deer = null;
+        Host.Build(() => { Battle().transform.position = new Vector3(6, 0); deer = Deer(12); });
+        Host.Run(1f);
+        Assert.InRange(deer.transform.position.x, 11.5f, 12.5f);
+        Assert.Equal(290, PartyHealth());
+        Host.Run(1.1f);
+        Assert.False(deer.gameObject.activeSelf);
+        Assert.InRange(deer.transform.position.x, 23.9f, 24.3f);
+    }
+
+    [Theory]
+    [InlineData(1.5f)]
+    [InlineData(-1.5f)]
+    public void Deer_Enrage1_TurnsBackUnderOrOverThePlayer(float playerY)
+    {
+        B_DeerSpawn deer = null;
+        Host.Build(() => { Battle(1).transform.position = new Vector3(6, playerY); deer = Deer(12); });
+        Host.Run(1.5f);
+        Assert.True(deer.transform.position.x < 4 && deer.transform.localScale.x < 0);
+        Assert.Equal(300, PartyHealth());
+        Host.Run(3f);
+        Assert.False(deer.gameObject.activeSelf);
+        Assert.Equal(Vector3.one, deer.transform.localScale);
+    }
+
+    [Fact]
+    public void Deer_Enrage2_RunsRedAndTwiceAsFast_ThenBurstsIntoShardsAtTheWall()
+    {
+        B_DeerSpawn deer = null;
+        Host.Build(() => { Battle(2).transform.position = new Vector3(0, 9); deer = Deer(10); });
+        Host.Run(0.5f);
+        Assert.InRange(deer.transform.position.x, 9.5f, 10.5f);
+        Assert.Equal(new Color(1f, 0.3f, 0.3f), deer.GetComponent<SpriteRenderer>().color);
+        Host.Run(1.2f);
+        var shards = Enumerable.Range(1, 3).Select(i => deer.transform.GetChild(i)).ToArray();
+        Assert.False(deer.GetComponent<SpriteRenderer>().enabled);
+        Assert.All(shards, s => Assert.True(s.gameObject.activeSelf && s.position.x < deer.transform.position.x - 0.5f));
+        Host.Run(3f);
+        Assert.False(deer.gameObject.activeSelf);
+        Assert.False(shards[2].gameObject.activeSelf);
+        Assert.Equal(new Vector3(0.508f, -0.88f, 0f), shards[0].localPosition);
+    }
+
+    [Fact]
+    public void ButtFeather_FliesHurtingThePlayer_AndIsGoneAfter4s()
+    {
+        GameObject feather = null;
+        Host.Build(() =>
+        {
+            Battle().transform.position = new Vector3(4, 0);
+            feather = Obj("ButtFeather");
+            feather.AddComponent<Rigidbody2D>().gravityScale = 0;
+            feather.AddComponent<BoxCollider2D>().isTrigger = true;
+            var shard = feather.AddComponent<B_E_DeerShard>();
+            (shard.isButtFeather, shard.amountOfDamage) = (true, 10);
+        });
+        Host.Run(1f);
+        Assert.InRange(feather.transform.position.x, 4.5f, 5.5f);
+        Assert.Equal(290, PartyHealth());
+        Host.Run(3.1f);
+        Assert.False(feather.activeSelf);
+    }
+
+    [Fact]
+    public void BeeSpawner_SendsAPooledBeeFromASpawnPositionEvery3_25s()
+    {
+        Host.Build(() =>
+        {
+            var hive = Obj("BeeSpawner").AddComponent<BeeSpawner>();
+            hive.homingProjectile = Host.Prefab("Bee");
+            hive.spawnPositions = new[] { Obj("A", -5, 3).transform, Obj("B", 5, 3).transform };
+        });
+        Host.Frame();
+        var bee = GameObject.Find("Bee(Clone)");
+        Assert.Equal(1, Active("Bee(Clone)"));
+        Assert.True(Mathf.Abs(bee.transform.position.x) == 5 && bee.transform.position.y == 3);
+        Host.Run(3.2f);
+        Assert.Equal(1, Active("Bee(Clone)"));
+        Host.Run(0.1f);
+        Assert.Equal(2, Active("Bee(Clone)"));
+        bee.SetActive(false);
+        Host.Run(3.25f);
+        Assert.True(bee.activeSelf && Active("Bee(Clone)") == 2);
+    }
+
+    [Theory]
+    [InlineData(0, 2, 0)]
+    [InlineData(2, 1, 1)]
+    public void HogSpawner_FliesBetweenCloudSpots_DroppingSpikeballs_AndBabiesInTurnWhenEnraged(int enrage, int spikeballs, int babies)
+    {
+        B_HogSpawner hog = null;
+        GameObject enemy = null;
+        Host.Build(() =>
+        {
+            new GameObject("EnemyParty").AddComponent<B_EnemyParty>().enrageMeter = enrage;
+            (enemy, _, _) = (Obj("Hog"), Obj("CloudSpotLeft", -5, 3), Obj("CloudSpotRight", 5, 3));
+            var spawner = Obj("HogSpawner", parent: enemy.transform);
+            Obj("SpawnPoint", 0, -1, spawner.transform);
+            hog = spawner.AddComponent<B_HogSpawner>();
+            hog.moveSpeed = 4;
+            Set(hog, ("objectPool", spawner.AddComponent<ObjectPool>()), ("ProjectileToPool", 3),
+                ("spikeballPrefab", Host.Prefab("Spikeball")), ("miraclebabyPrefab", Host.Prefab("MiracleBaby")));
+        });
+        Host.Run(1f);
+        Assert.InRange(hog.transform.position.x, -1.1f, -0.9f);
+        Host.Run(2.5f);
+        Assert.InRange(hog.transform.position.x, 0.9f, 1.1f);
+        Assert.Equal((spikeballs, babies), (Active("Spikeball(Clone)"), Active("MiracleBaby(Clone)")));
+        Assert.All(hog.GetComponentsInChildren<Transform>().Skip(2), t => Assert.Equal(new Vector3(0, -1), t.localPosition));
+
+        enemy.SetActive(false);
+        Host.Run(0.05f);
+        Assert.False(hog.gameObject.activeSelf);
+    }
+
+    static B_E_Gnome Gnome(int floorSpikes, int plants)
+    {
+        Obj("SpikeSpawnLocation", 0, -4);
+        var spike = Host.Prefab("FloorSpike");
+        spike.AddComponent<SpriteRenderer>();
+        spike.AddComponent<BoxCollider2D>();
+        var floor = spike.AddComponent<B_E_GnomeSpikesFloor>();
+        (floor.smoothTimeForFloorSpikes, floor.decayFadeDuration, floor.amountOfDamage) = (0.1f, 0.5f, 10);
+        Set(floor, ("growTime", 1f));
+
+        var plant = Host.Prefab("Plant");
+        var spikeParent = Obj("SpikeParent", 0, 2, plant.transform, "SpikeParentLocations");
+        var plantSpike = Obj("Spike", 0, 2, spikeParent.transform, "Spikes");
+        plantSpike.AddComponent<SpriteRenderer>();
+        plantSpike.AddComponent<Rigidbody2D>().gravityScale = 0;
+        plantSpike.AddComponent<PolygonCollider2D>().isTrigger = true;
+        plantSpike.AddComponent<B_E_GnomeProjectile>().shootForce = 5;
+        plant.AddComponent<SpriteRenderer>();
+        var box = plant.AddComponent<BoxCollider2D>();
+        (box.isTrigger, box.size) = (true, new Vector2(1, 4));
+        var vertical = plant.AddComponent<B_E_GnomeVerticalSpikes>();
+        (vertical.lerpDuration, vertical.maxGrowthHeight, vertical.squeezeDuration, vertical.squeezeReturnDuration) = (10, -2, 0.2f, 0.2f);
+        (vertical.grownPlantLifeTime, vertical.decayFadeDuration, vertical.spikeProjectileWaitTime, vertical.amountOfDamage) = (0.5f, 0.1f, 1, 10);
+        Set(vertical, ("plantGrowTime", 0.5f));
+
+        var gnome = Obj("Gnome", tag: "TopEnemy").AddComponent<B_E_Gnome>();
+        Set(gnome, ("spikePrefab", spike));
+        (gnome.maxNumberOfFloorSpikes, gnome.maxNumberOfVerticalSpikes, gnome.verticalPlantPrefab, gnome.newPlantInstantiationWait) = (floorSpikes, plants, plant, 1);
+        return gnome;
+    }
+
+    [Fact]
+    public void Gnome_GrowsFloorSpikesToTheirPlaces_ThatHurt_AndDecayWhenItGoes()
+    {
+        B_E_Gnome gnome = null;
+        Host.Build(() =>
+        {
+            Battle().transform.position = new Vector3(4, -4);
+            Obj("SpikeSpawnLocationRight 1", 4, -4);
+            Obj("SpikeSpawnLocationLeft 1", -4, -4);
+            gnome = Gnome(3, 0);
+        });
+        Host.Run(1f);
+        var spikes = gnome.listOfFloorSpikes;
+        Assert.Equal(new[] { 0.0, 4, -4 }, spikes.Select(s => Math.Round(s.transform.position.x, 2)));
+        Assert.Equal(new[] { -1, -2, -3 }, spikes.Select(s => s.GetComponent<SpriteRenderer>().sortingOrder));
+        Assert.Equal(290, PartyHealth());
+
+        gnome.DeathRotation();
+        Host.Run(1.2f);
+        Assert.False(gnome.gameObject.activeSelf);
+        Assert.All(spikes, s => Assert.False(s.GetComponent<BoxCollider2D>().enabled));
+        Host.Run(2f);
+        Assert.All(spikes, s => Assert.True(!s.activeSelf && s.GetComponent<SpriteRenderer>().color.a < 0.1f));
+    }
+
+    [Theory]
+    [InlineData(1, false)]
+    [InlineData(2, true)]
+    public void Gnome_Enraged_GrowsAPlantUnderThePlayer_ThatSqueezes_ShootsAtEnrage2_AndDecaysWhenItGoes(int enrage, bool shoots)
+    {
+        B_E_Gnome gnome = null;
+        Host.Build(() => { Battle(enrage).transform.position = new Vector3(3, 0); gnome = Gnome(0, 1); });
+        Host.Run(1.5f);
+        var plant = gnome.listOfVerticalSpikes.Single().transform;
+        Assert.Equal(3, plant.position.x);
+        Assert.InRange(plant.position.y, -2.2f, -2f);
+        Host.Run(0.4f);
+        Assert.True(plant.localScale.x < 1 && plant.GetComponent<BoxCollider2D>().enabled);
+        Assert.Equal(290, PartyHealth());
+
+        Host.Run(1.1f);
+        var spike = plant.GetComponentInChildren<B_E_GnomeProjectile>(true).transform;
+        Assert.Equal(shoots, spike.position.x > plant.position.x + 0.5f);
+        Host.Run(0.8f);
+        gnome.DeathRotation(); // gone at 4.8 s, between two regrowths (a regrowth stops the plant's coroutines, its decay too)
+        Host.Run(1.5f);
+        Assert.False(plant.gameObject.activeSelf);
+        Assert.True(plant.GetComponent<SpriteRenderer>().color.a < 0.2f);
+    }
+
+    [Fact]
+    public void Trident_TurnsTowardThePlayer()
+    {
+        Transform trident = null;
+        Host.Build(() =>
+        {
+            Obj("Player", 5, 0, tag: "Player");
+            trident = Obj("Trident").transform;
+            trident.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            Set(trident.gameObject.AddComponent<B_TridentScript>(), ("rotationSpeed", 90f));
+        });
+        Host.Run(0.5f);
+        Assert.InRange(trident.eulerAngles.z, 313f, 317f);
+        Host.Run(1f);
+        Assert.InRange(trident.eulerAngles.z, 269.9f, 270.1f);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void WaypointController_FollowsItsWaypoints_ThenLoopsOrLeaves(bool looping)
+    {
+        U_WaypointController flyer = null;
+        Host.Build(() =>
+        {
+            flyer = Obj("Flyer").AddComponent<U_WaypointController>();
+            flyer.waypoints = new[] { Obj("WP1", 4, 0), Obj("WP2", 4, 4) };
+            (flyer.looping, flyer.moveSpeed, flyer.waypointHitAccuracy, flyer.rotationSpeed) = (looping, 4, 0.5f, 20);
+        });
+        Host.Run(1f);
+        Assert.Equal(1, flyer.currentWP);
+        Host.Run(1.5f);
+        Assert.Equal((looping, 0), (flyer.gameObject.activeSelf, looping ? flyer.currentWP : 0));
+    }
+}
