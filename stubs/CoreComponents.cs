@@ -7,7 +7,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        public Color color = Color.white;
         public void SetFloat(string property, float value) => floats[property] = value;
         public float GetFloat(string property) => floats.TryGetValue(property, out var v) ? v : 0;
     }
@@ -29,7 +28,6 @@ namespace UnityEngine
     {
         public Color color = Color.white;
         public Sprite sprite;
-        public bool flipX, flipY;
     }
 
     public class Animator : Behaviour
@@ -41,18 +39,16 @@ namespace UnityEngine
         public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
         /// <summary>A trigger stays set until the state machine consumes it; read it back with GetBool.</summary>
         public void SetTrigger(string name) => parameters[name] = true;
-        public void ResetTrigger(string name) => parameters[name] = false;
     }
 
     public class ParticleSystem : Component
     {
         internal MinMaxCurve rate = 10;
         public bool isPlaying { get; private set; }
-        public bool isPaused { get; private set; }
         public EmissionModule emission => new EmissionModule(this);
-        public void Play() { isPlaying = true; isPaused = false; }
-        public void Stop() { isPlaying = false; isPaused = false; }
-        public void Pause() { isPlaying = false; isPaused = true; }
+        public void Play() => isPlaying = true;
+        public void Stop() => isPlaying = false;
+        public void Pause() => isPlaying = false;
 
         public struct EmissionModule
         {
@@ -69,25 +65,20 @@ namespace UnityEngine
         }
     }
 
-    public class AudioClip : Object
-    {
-        public float length;
-    }
+    public class AudioClip : Object { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1, pitch = 1, panStereo;
-        public bool loop, playOnAwake = true;
+        public bool loop;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
         public bool isPlaying { get; private set; }
         /// <summary>The clips PlayOneShot sent out, in order (no device here: this is what a listener would hear).</summary>
         public readonly List<AudioClip> oneShots = new List<AudioClip>();
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
         public void PlayOneShot(AudioClip clip) => oneShots.Add(clip);
-        public void PlayOneShot(AudioClip clip, float volumeScale) => oneShots.Add(clip);
     }
 }
 
@@ -100,19 +91,12 @@ namespace UnityEngine.Audio
         public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
     }
 
-    public class AudioMixerGroup : Object
-    {
-        public AudioMixer audioMixer;
-    }
+    public class AudioMixerGroup : Object { }
 }
 
 namespace UnityEngine.Rendering.Universal
 {
-    public class Light2D : Behaviour
-    {
-        public float intensity = 1;
-        public Color color = Color.white;
-    }
+    public class Light2D : Behaviour { }
 }
 
 namespace Cinemachine
@@ -123,7 +107,6 @@ namespace Cinemachine
         public float lastImpulseForce;
         public int impulseCount;
         public void GenerateImpulseWithForce(float force) { lastImpulseForce = force; impulseCount++; }
-        public void GenerateImpulse() => GenerateImpulseWithForce(1);
     }
 }
 

@@ -143,7 +143,6 @@ namespace UnityEngine
         public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta * scale;
         public static float unscaledDeltaTime => frameDelta;
         public static float time => (float)(inFixed ? fixedTime : scaledTime);
-        public static float unscaledTime => (float)realTime;
         public static float realtimeSinceStartup => (float)realTime;
         internal static double timeAsDouble => inFixed ? fixedTime : scaledTime;
         internal static double realtimeSinceStartupAsDouble => realTime;
@@ -198,7 +197,7 @@ namespace UnityEngine
         public static void Quit() => UnityStandIn.Host.Quitted = true;
     }
 
-    public enum KeyCode { None, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Space, Escape, Return }
+    public enum KeyCode { None, P = 112, U = 117 }
 
     public static class Input
     {
@@ -235,7 +234,6 @@ namespace UnityEngine
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 }
 

@@ -72,19 +72,12 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
-        public Rigidbody2D rigidbody => collider.attachedRigidbody;
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
-        public float distance { get; internal set; }
-        public Transform transform => collider?.transform;
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public static class Physics2D
@@ -138,7 +131,7 @@ namespace UnityEngine
         static void Deliver(Collider2D self, Collider2D other, string message, bool trigger)
         {
             if (self == null || other == null || !self.gameObject.activeInHierarchy) return;
-            object arg = trigger ? other : (object)new Collision2D { collider = other, otherCollider = self };
+            object arg = trigger ? other : (object)new Collision2D { collider = other };
             foreach (var mb in self.GetComponents<MonoBehaviour>().ToList())
                 if (mb.enabled && !mb.destroyed) Messages.Call(mb, message, arg);
         }
@@ -157,7 +150,7 @@ namespace UnityEngine
                 if (t0 < bestT)
                 {
                     bestT = t0;
-                    best = new RaycastHit2D { collider = c, distance = t0, point = origin + d * t0 };
+                    best = new RaycastHit2D { collider = c };
                 }
             }
             return best;

@@ -156,13 +156,11 @@ namespace UnityEngine
     public class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public class WaitForSecondsRealtime : YieldInstruction { internal float seconds; public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; } }
     public class WaitUntil : YieldInstruction { internal Func<bool> predicate; public WaitUntil(Func<bool> predicate) { this.predicate = predicate; } }
-    public class WaitWhile : YieldInstruction { internal Func<bool> predicate; public WaitWhile(Func<bool> predicate) { this.predicate = predicate; } }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal object wait;
         internal double until;
         internal int frame;
@@ -187,16 +185,10 @@ namespace UnityStandIn
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, routine = routine, methodName = MethodNameOf(routine) };
+            var c = new Coroutine { owner = owner, routine = routine };
             running.Add(c);
             Step(c);
             return c;
-        }
-
-        static string MethodNameOf(IEnumerator routine)
-        {
-            string n = routine.GetType().Name; // compiler names iterators "<Method>d__N"
-            return n.StartsWith("<") ? n.Substring(1, n.IndexOf('>') - 1) : n;
         }
 
         static void Step(Coroutine c)
@@ -232,7 +224,6 @@ namespace UnityStandIn
                 case WaitForSeconds _: return phase == Phase.Update && Time.timeAsDouble >= c.until - 1e-6;
                 case WaitForSecondsRealtime _: return phase == Phase.Update && Time.realtimeSinceStartupAsDouble >= c.until - 1e-6;
                 case WaitUntil u: return phase == Phase.Update && u.predicate();
-                case WaitWhile w: return phase == Phase.Update && !w.predicate();
                 case Coroutine other: return phase == Phase.Update && other.done;
                 default: return phase == Phase.Update && Time.frameCount > c.frame;
             }
@@ -246,7 +237,6 @@ namespace UnityStandIn
 
         internal static void Invoke(MonoBehaviour owner, string method, float delay) => invokes.Add((owner, method, Time.timeAsDouble + delay));
         internal static void CancelInvoke(MonoBehaviour owner, string method) => invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => invokes.Any(i => i.owner == (object)owner && i.method == method);
 
         internal static void RunInvokes()
         {

@@ -38,7 +38,6 @@ namespace UnityEngine.InputSystem
     {
         internal object value;
         public T Get<T>() => value == null ? (typeof(T) == typeof(float) ? (T)(object)1f : default) : (T)value;
-        public bool isPressed => Get<float>() >= 0.5f;
     }
 
     public class PlayerInput : MonoBehaviour
