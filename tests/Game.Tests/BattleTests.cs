@@ -10,6 +10,7 @@ using UnityEngine.UIElements;
 using UnityStandIn;
 using Xunit;
 using static PlatformingTests;
+using static Scenes;
 
 public class BattleTests
 {
@@ -55,8 +56,7 @@ public class BattleTests
             (orbHandler.numberOfOrbsToFillATBMeter, orbHandler.totalCollectedOrbs) = (2, fullATB ? 2 : 0);
             orbs = new[] { 3f, 5f }.Select(x =>
             {
-                var orb = new GameObject("Orb") { tag = "Orb" };
-                orb.transform.position = new Vector3(x, 0, 0);
+                var orb = Obj("Orb", null, x, 0, "Orb");
                 orb.AddComponent<SpriteRenderer>();
                 orb.AddComponent<BoxCollider2D>().isTrigger = true;
                 var o = orb.AddComponent<B_Orb>();
@@ -68,42 +68,28 @@ public class BattleTests
             black.AddComponent<SpriteRenderer>().color = new Color(0, 0, 0, 0);
             black.AddComponent<B_UIcontroller>();
 
-            for (int i = 1; i <= 4; i++) new GameObject("E_Spawn" + i).transform.position = new Vector3(6 + 2 * i, 0, 0);
+            for (int i = 1; i <= 4; i++) Obj("E_Spawn" + i, null, 6 + 2 * i);
             enemies = enemyHealth.Select((hp, i) =>
             {
-                var e = new GameObject("Enemy" + i) { tag = "TopEnemy" }.AddComponent<B_SingleEnemy>();
-                e.transform.position = new Vector3(8 + 2 * i, 0, 0);
+                var e = Obj("Enemy" + i, null, 8 + 2 * i, 0, "TopEnemy").AddComponent<B_SingleEnemy>();
                 e.maxHealth = e.currentHealth = hp;
-                Set(e, "takeDamageSound", "Hurt");
+                Set(e, ("takeDamageSound", "Hurt"));
                 return e;
             }).ToArray();
             new GameObject("EnemyParty").AddComponent<B_EnemyParty>();
             enrage = new GameObject("EnrageSlots");
             enrage.AddComponent<B_ActivateEnrage>();
-            for (int i = 0; i < 3; i++) Child("Slot" + i, enrage);
+            for (int i = 0; i < 3; i++) Obj("Slot" + i, enrage.transform);
 
-            var assets = new GameObject("Assets").AddComponent<B_AssetHandler>();
-            assets.damagePopup = Host.Prefab("DamagePopup");
-            assets.damagePopup.AddComponent<TextMeshPro>();
-            assets.damagePopup.AddComponent<B_DamagePopup>();
-            assets.healingEffect = Host.Prefab("Heal");
-            assets.healingEffect.AddComponent<B_HealingEffect>();
-            assets.swordSlash = Host.Prefab("Slash");
-            assets.swordSlash.AddComponent<SpriteRenderer>();
-            assets.swordSlash.AddComponent<B_SwordSlash>();
-            assets.spellEffect = Host.Prefab("Spell");
-            assets.spellEffect.AddComponent<B_SpellEffect>();
-            assets.gameObject.AddComponent<B_EffectHandler>();
-            new GameObject("SfxManager").AddComponent<SfxManager>().sounds = new[] { "Hit", "Hurt" }
-                .Select(n => new Sound { name = n, clip = new AudioClip { name = n }, volume = 1, pitch = 1 }).ToArray();
+            Effects("Hit", "Hurt");
 
             var menu = new GameObject("PauseMenu");
             menu.AddComponent<UIDocument>().visualTreeAsset = Host.Uxml("UI/PauseMenu.uxml");
             (pause = menu.AddComponent<U_PauseMenu>()).audioMixer = new AudioMixer();
             var screen = new GameObject("VictoryScreen");
             victory = screen.AddComponent<B_VictoryScreen>();
-            (victory.canvasHolder, victory.highArrow, victory.lowArrow) = (Child("Canvas", screen), Child("HighArrow", screen), Child("LowArrow", screen));
-            (victory.starSprite, victory.victoryScreenBG) = (Child("Star", screen).AddComponent<SpriteRenderer>(), screen.AddComponent<SpriteRenderer>());
+            (victory.canvasHolder, victory.highArrow, victory.lowArrow) = (Obj("Canvas", screen.transform), Obj("HighArrow", screen.transform), Obj("LowArrow", screen.transform));
+            (victory.starSprite, victory.victoryScreenBG) = (Obj("Star", screen.transform).AddComponent<SpriteRenderer>(), screen.AddComponent<SpriteRenderer>());
             (victory.textShrinkingSpeed, victory.bgFadeInTime, victory.arrowSpeed, victory.freezeTimeBeforeArrowAnimation) = (30, 0.2f, 50, 0.1f);
             (victory.starFadeInTime, victory.starFadeOutTime, victory.starRotationSpeed, victory.timeAfterAnimationsAndBeforeLoadingOverworld) = (0.2f, 0.2f, 90, 0.1f);
             victory.dataPersistenceManager = new GameObject("DataPersistence").AddComponent<U_DataPersistenceManager>();
@@ -114,28 +100,24 @@ public class BattleTests
     // A member under PlayerParty: its name label, its attack button, its rig (child 2, the Animator) and its revive ball.
     T Member<T>(string color, float attack) where T : B_PartyMember
     {
-        var go = new GameObject(color + "Member");
-        go.transform.SetParent(party.transform);
-        var label = Child("Label", go);
+        var go = Obj(color + "Member", party.transform);
+        var label = Obj("Label", go.transform);
         label.AddComponent<TextMeshPro>().color = Color.white;
         label.AddComponent<ParticleSystem>();
-        var button = Child(color + "Button", go);
-        button.tag = "AttackButton";
+        var button = Obj(color + "Button", go.transform, tag: "AttackButton");
         button.AddComponent<Animator>();
         button.AddComponent<B_AttackbuttonEffects>();
-        var rig = Child("Rig", go);
+        var rig = Obj("Rig", go.transform);
         rig.AddComponent<Animator>();
         rig.AddComponent<SpriteRenderer>().color = Skin;
-        var ball = Child(color + "ReviveBall", go);
-        ball.transform.position = new Vector3(-3 * color.Length, 4, 0);
-        ball.SetActive(false);
+        var ball = Obj(color + "ReviveBall", go.transform, -3 * color.Length, 4, active: false);
         ball.AddComponent<BoxCollider2D>().isTrigger = true;
         ball.AddComponent<B_Reviveball>();
         new GameObject(color + "HealthBar").AddComponent<SpriteRenderer>();
 
         var member = go.AddComponent<T>();
         (member.maxHealth, member.currentHealth, member.attackValue, member.b_color, member.reviveBall) = (100, 100, attack, color.ToLower(), ball);
-        Set(member, "dealDamageSound", "Hit");
+        Set(member, ("dealDamageSound", "Hit"));
         return member;
     }
 

@@ -1,10 +1,9 @@
 using System;
 using System.Linq;
-using System.Reflection;
-using TMPro;
 using UnityEngine;
 using UnityStandIn;
 using Xunit;
+using static Scenes;
 using Object = UnityEngine.Object;
 
 public class EnemyTests : IDisposable
@@ -13,56 +12,17 @@ public class EnemyTests : IDisposable
 
     public void Dispose() => Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception") || l.StartsWith("Error"));
 
-    static GameObject Obj(string name, float x = 0, float y = 0, Transform parent = null, string tag = "Untagged")
-    {
-        var go = new GameObject(name) { tag = tag };
-        go.transform.SetParent(parent);
-        go.transform.position = new Vector3(x, y, 0);
-        return go;
-    }
-
-    static void Set(object o, params (string field, object value)[] fields)
-    {
-        foreach (var (field, value) in fields) o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
-    }
-
     static float PartyHealth() => Object.FindObjectsOfType<B_PartyMember>().Sum(m => m.currentHealth);
 
     static int Active(string name) => Object.FindObjectsOfType<Transform>().Count(t => t.name == name);
 
-    // The battle around the attacks: the enemy party, and the party they hurt through the player they touch.
+    // The battle (see Scenes) with the player that the attacks hurt: its layer, sprite and dash clouds, vulnerable.
     static GameObject Battle(int enrage = 0)
     {
-        new GameObject("Sfx").AddComponent<SfxManager>();
-        var popup = Host.Prefab("DamagePopup");
-        popup.AddComponent<TextMeshPro>();
-        popup.AddComponent<B_DamagePopup>();
-        var assets = new GameObject("Assets").AddComponent<B_AssetHandler>();
-        assets.damagePopup = assets.swordSlash = assets.healingEffect = assets.spellEffect = popup;
-        new GameObject("Effects").AddComponent<B_EffectHandler>();
-        new GameObject("OrbHandler").AddComponent<B_OrbHandler>().numberOfOrbsToFillATBMeter = 10;
-        new GameObject("EnemyParty").AddComponent<B_EnemyParty>().enrageMeter = enrage;
-        var party = new GameObject("PlayerParty");
-        foreach (var (color, type) in new[] { ("Red", typeof(B_CharRed)), ("Green", typeof(B_CharGreen)), ("Blue", typeof(B_CharBlue)) })
-        {
-            new GameObject(color + "HealthBar").AddComponent<SpriteRenderer>();
-            var m = Obj(color + "Member", parent: party.transform);
-            for (int i = 0; i < 3; i++) Obj("Part", parent: m.transform);
-            m.transform.GetChild(0).gameObject.AddComponent<TextMeshPro>();
-            m.transform.GetChild(2).gameObject.AddComponent<Animator>();
-            var member = (B_PartyMember)m.AddComponent(type);
-            member.maxHealth = member.currentHealth = 100;
-        }
-        party.AddComponent<B_PlayerParty>();
-        new GameObject("ATBar");
-        new GameObject("Icons").AddComponent<B_PlayerIconHandler>();
-        new GameObject("TacticalMenu").AddComponent<B_TacticalMenu>();
-        var player = Obj("Player", tag: "Player");
+        var player = Scenes.Battle(enrage);
         player.layer = 10; // Player
-        player.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-        player.AddComponent<BoxCollider2D>();
         player.AddComponent<SpriteRenderer>();
-        var clouds = Obj("Clouds", parent: player.transform);
+        var clouds = Obj("Clouds", player.transform);
         clouds.AddComponent<Animator>();
         var p = player.AddComponent<B_Player>();
         Set(p, ("rigTransform", player.transform), ("clouds", clouds.AddComponent<ParticleSystem>()));
@@ -72,7 +32,7 @@ public class EnemyTests : IDisposable
 
     static B_SpawnerLocation Location(string side, float x, float y)
     {
-        var location = Obj(side, x, y, tag: side).AddComponent<B_SpawnerLocation>();
+        var location = Obj(side, null, x, y, side).AddComponent<B_SpawnerLocation>();
         location.occupiedTime = 4;
         return location;
     }
@@ -148,7 +108,7 @@ public class EnemyTests : IDisposable
         deer.AddComponent<BoxCollider2D>().isTrigger = true;
         for (int i = 0; i < 4; i++)
         {
-            var part = Obj(i == 0 ? "Body" : "Shard", parent: deer.transform);
+            var part = Obj(i == 0 ? "Body" : "Shard", deer.transform);
             if (i > 0) part.AddComponent<Rigidbody2D>().simulated = false;
             part.SetActive(i == 0);
         }
@@ -231,7 +191,7 @@ public class EnemyTests : IDisposable
         {
             var hive = Obj("BeeSpawner").AddComponent<BeeSpawner>();
             hive.homingProjectile = Host.Prefab("Bee");
-            hive.spawnPositions = new[] { Obj("A", -5, 3).transform, Obj("B", 5, 3).transform };
+            hive.spawnPositions = new[] { Obj("A", null, -5, 3).transform, Obj("B", null, 5, 3).transform };
         });
         Host.Frame();
         var bee = GameObject.Find("Bee(Clone)");
@@ -256,9 +216,9 @@ public class EnemyTests : IDisposable
         Host.Build(() =>
         {
             new GameObject("EnemyParty").AddComponent<B_EnemyParty>().enrageMeter = enrage;
-            (enemy, _, _) = (Obj("Hog"), Obj("CloudSpotLeft", -5, 3), Obj("CloudSpotRight", 5, 3));
-            var spawner = Obj("HogSpawner", parent: enemy.transform);
-            Obj("SpawnPoint", 0, -1, spawner.transform);
+            (enemy, _, _) = (Obj("Hog"), Obj("CloudSpotLeft", null, -5, 3), Obj("CloudSpotRight", null, 5, 3));
+            var spawner = Obj("HogSpawner", enemy.transform);
+            Obj("SpawnPoint", spawner.transform, 0, -1);
             hog = spawner.AddComponent<B_HogSpawner>();
             hog.moveSpeed = 4;
             Set(hog, ("objectPool", spawner.AddComponent<ObjectPool>()), ("ProjectileToPool", 3),
@@ -278,7 +238,7 @@ public class EnemyTests : IDisposable
 
     static B_E_Gnome Gnome(int floorSpikes, int plants)
     {
-        Obj("SpikeSpawnLocation", 0, -4);
+        Obj("SpikeSpawnLocation", null, 0, -4);
         var spike = Host.Prefab("FloorSpike");
         spike.AddComponent<SpriteRenderer>();
         spike.AddComponent<BoxCollider2D>();
@@ -287,8 +247,8 @@ public class EnemyTests : IDisposable
         Set(floor, ("growTime", 1f));
 
         var plant = Host.Prefab("Plant");
-        var spikeParent = Obj("SpikeParent", 0, 2, plant.transform, "SpikeParentLocations");
-        var plantSpike = Obj("Spike", 0, 2, spikeParent.transform, "Spikes");
+        var spikeParent = Obj("SpikeParent", plant.transform, 0, 2, "SpikeParentLocations");
+        var plantSpike = Obj("Spike", spikeParent.transform, 0, 2, "Spikes");
         plantSpike.AddComponent<SpriteRenderer>();
         plantSpike.AddComponent<Rigidbody2D>().gravityScale = 0;
         plantSpike.AddComponent<PolygonCollider2D>().isTrigger = true;
@@ -314,8 +274,8 @@ public class EnemyTests : IDisposable
         Host.Build(() =>
         {
             Battle().transform.position = new Vector3(4, -4);
-            Obj("SpikeSpawnLocationRight 1", 4, -4);
-            Obj("SpikeSpawnLocationLeft 1", -4, -4);
+            Obj("SpikeSpawnLocationRight 1", null, 4, -4);
+            Obj("SpikeSpawnLocationLeft 1", null, -4, -4);
             gnome = Gnome(3, 0);
         });
         Host.Run(1f);
@@ -363,7 +323,7 @@ public class EnemyTests : IDisposable
         Transform trident = null;
         Host.Build(() =>
         {
-            Obj("Player", 5, 0, tag: "Player");
+            Obj("Player", null, 5, 0, "Player");
             trident = Obj("Trident").transform;
             trident.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
             Set(trident.gameObject.AddComponent<B_TridentScript>(), ("rotationSpeed", 90f));
@@ -383,7 +343,7 @@ public class EnemyTests : IDisposable
         Host.Build(() =>
         {
             flyer = Obj("Flyer").AddComponent<U_WaypointController>();
-            flyer.waypoints = new[] { Obj("WP1", 4, 0), Obj("WP2", 4, 4) };
+            flyer.waypoints = new[] { Obj("WP1", null, 4, 0), Obj("WP2", null, 4, 4) };
             (flyer.looping, flyer.moveSpeed, flyer.waypointHitAccuracy, flyer.rotationSpeed) = (looping, 4, 0.5f, 20);
         });
         Host.Run(1f);

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Cinemachine;
-using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
-using UnityEngine.UIElements;
 using UnityStandIn;
 using Xunit;
+using static Scenes;
 using Object = UnityEngine.Object;
 
 public class FinalBossTests : IDisposable
@@ -16,29 +14,6 @@ public class FinalBossTests : IDisposable
     public FinalBossTests() => Host.Reset();
 
     public void Dispose() => Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception") || l.StartsWith("Error"));
-
-    static GameObject Obj(string name, float x = 0, float y = 0, Transform parent = null, bool active = true)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent);
-        go.transform.position = new Vector3(x, y, 0);
-        go.SetActive(active);
-        return go;
-    }
-
-    static void Set(object o, params (string field, object value)[] fields)
-    {
-        foreach (var (field, value) in fields)
-            o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
-    }
-
-    static GameObject Prefab<TEffect, TRenderer>(string name) where TEffect : Component where TRenderer : Component
-    {
-        var prefab = Host.Prefab(name);
-        prefab.AddComponent<TRenderer>();
-        prefab.AddComponent<TEffect>();
-        return prefab;
-    }
 
     static Conversation Talk(string line)
     {
@@ -58,44 +33,9 @@ public class FinalBossTests : IDisposable
 
     static B_SingleEnemy Enemy(string name)
     {
-        var enemy = Obj(name);
-        enemy.tag = "TopEnemy";
-        var single = enemy.AddComponent<B_SingleEnemy>();
+        var single = Obj(name, tag: "TopEnemy").AddComponent<B_SingleEnemy>();
         single.maxHealth = single.currentHealth = 10;
         return single;
-    }
-
-    // The final battle around the boss: the party (through B_PlayerParty) with its bars and effects, the dialogue box and the player.
-    static (Transform player, B_PlayerParty party) Battle()
-    {
-        new GameObject("Sfx").AddComponent<SfxManager>();
-        var assets = new GameObject("Assets").AddComponent<B_AssetHandler>();
-        assets.damagePopup = Prefab<B_DamagePopup, TextMeshPro>("DamagePopup");
-        assets.swordSlash = Prefab<B_SwordSlash, SpriteRenderer>("Slash");
-        assets.healingEffect = assets.spellEffect = Prefab<B_HealingEffect, SpriteRenderer>("Heal");
-        new GameObject("Effects").AddComponent<B_EffectHandler>();
-        new GameObject("OrbHandler").AddComponent<B_OrbHandler>().numberOfOrbsToFillATBMeter = 10;
-        new GameObject("EnemyParty").AddComponent<B_EnemyParty>();
-        var party = new GameObject("PlayerParty");
-        foreach (var (color, type) in new[] { ("Red", typeof(B_CharRed)), ("Green", typeof(B_CharGreen)), ("Blue", typeof(B_CharBlue)) })
-        {
-            new GameObject(color + "HealthBar").AddComponent<SpriteRenderer>();
-            var m = Obj(color + "Member", parent: party.transform);
-            for (int i = 0; i < 3; i++) Obj("Part", parent: m.transform);
-            m.transform.GetChild(2).gameObject.AddComponent<Animator>();
-            var member = (B_PartyMember)m.AddComponent(type);
-            member.maxHealth = member.currentHealth = 100;
-        }
-        new GameObject("ATBar");
-        new GameObject("Icons").AddComponent<B_PlayerIconHandler>();
-        var ui = new GameObject("DialogueBox");
-        ui.AddComponent<UIDocument>().visualTreeAsset = Host.Uxml("UI/DialogueBox.uxml");
-        ui.AddComponent<DialogueManager>();
-        var player = Obj("Player", 0, -4);
-        player.tag = "Player";
-        player.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-        player.AddComponent<BoxCollider2D>();
-        return (player.transform, party.AddComponent<B_PlayerParty>());
     }
 
     [Fact]
@@ -106,8 +46,8 @@ public class FinalBossTests : IDisposable
         B_SingleEnemy[] enemies = null;
         Host.Build(() =>
         {
-            player = Battle().player;
-            for (int i = 1; i <= 3; i++) Obj("C_Spawn" + i, 2 * i, 0);
+            player = Battle(talk: true).transform;
+            for (int i = 1; i <= 3; i++) Obj("C_Spawn" + i, null, 2 * i, 0);
             enemies = new[] { Enemy("Hog"), Enemy("Gnome") };
             var go = Obj("FinalBoss");
             go.AddComponent<BoxCollider2D>().isTrigger = true;
@@ -115,7 +55,7 @@ public class FinalBossTests : IDisposable
             go.AddComponent<Light2D>();
             boss = go.AddComponent<B_FinalBossPhase1>();
             (boss.part1Speech, boss.speech, boss.enemies) = (Talk("Kneel."), Talk("Take her."), enemies.Select(e => e.gameObject).ToList());
-            (boss.healthBar, boss.elevator, boss.fingers) = (Obj("GreenBarFrame"), Obj("Elevator", active: false), new List<GameObject> { Obj("Finger", 0, -2, active: false) });
+            (boss.healthBar, boss.elevator, boss.fingers) = (Obj("GreenBarFrame"), Obj("Elevator", active: false), new List<GameObject> { Obj("Finger", null, 0, -2, active: false) });
             boss.fingers[0].AddComponent<Rigidbody2D>();
             (boss.memberYouSave, boss.transitionAnimation) = (Obj("SavedGreen").AddComponent<SpriteRenderer>(), Obj("Transition").AddComponent<Animator>());
             (boss.greenMember, boss.bounceYPosition, boss.memberYouSave.enabled) = (GameObject.Find("GreenMember").GetComponent<B_CharGreen>(), -3, false);
@@ -179,12 +119,13 @@ public class FinalBossTests : IDisposable
         GameObject[] orbs = null, animators = null;
         Host.Build(() =>
         {
-            var party = Battle().party;
+            Battle(talk: true);
+            var party = Object.FindObjectOfType<B_PlayerParty>();
             party.GetComponentInChildren<B_CharGreen>().effectTime = 0.5f;
             victory = Obj("VictoryScreen").AddComponent<B_VictoryScreen>();
             (victory.canvasHolder, victory.highArrow, victory.lowArrow, victory.bgFadeInTime) = (Obj("Canvas"), Obj("HighArrow"), Obj("LowArrow"), 1);
             (victory.starSprite, victory.victoryScreenBG) = (Obj("Star").AddComponent<SpriteRenderer>(), Obj("Background").AddComponent<SpriteRenderer>());
-            orbs = new[] { Obj("Orb", -3, 0), Obj("Orb", 3, 0) };
+            orbs = new[] { Obj("Orb", null, -3, 0), Obj("Orb", null, 3, 0) };
             foreach (var orb in orbs) { orb.tag = "Orb"; orb.AddComponent<SpriteRenderer>(); orb.AddComponent<B_Orb>(); }
 
             var handlers = Enumerable.Range(1, 3).Select(i =>

@@ -1,8 +1,8 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityStandIn;
 using Xunit;
+using static Scenes;
 
 public class OrbStealerTests : IDisposable
 {
@@ -10,56 +10,29 @@ public class OrbStealerTests : IDisposable
 
     public void Dispose() => Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception") || l.StartsWith("Error"));
 
-    static GameObject Obj(string name, float x = 0, float y = 0, Transform parent = null)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent);
-        go.transform.position = new Vector3(x, y, 0);
-        return go;
-    }
-
     static T Trigger<T>(GameObject go) where T : Component
     {
         go.AddComponent<BoxCollider2D>().isTrigger = true;
         return go.AddComponent<T>();
     }
 
-    // The arena: its corners, the player, an orb, and what collecting an orb fills (orb handler and ATB bar).
+    // The arena: a battle (see Scenes) with its corners, its player, an orb, and the orb stealer.
     static (Transform player, B_Orb orb, B_OrbStealer2 stealer) Arena()
     {
-        new GameObject("OrbHandler").AddComponent<B_OrbHandler>().numberOfOrbsToFillATBMeter = 10;
-        new GameObject("EnemyParty");
-        var party = new GameObject("PlayerParty");
-        foreach (var color in new[] { "Red", "Green", "Blue" })
-        {
-            new GameObject(color + "HealthBar").AddComponent<SpriteRenderer>();
-            var m = Obj(color + "Member", parent: party.transform);
-            for (int i = 0; i < 3; i++) Obj("Part", parent: m.transform);
-            m.transform.GetChild(2).gameObject.AddComponent<Animator>();
-            m.AddComponent<B_PartyMember>().maxHealth = 1;
-        }
-        new GameObject("ATBar");
-        new GameObject("Icons").AddComponent<B_PlayerIconHandler>();
-        for (int i = 0; i < 4; i++) Obj("Corner" + (i + 1), i == 0 || i == 3 ? -8 : 8, i < 2 ? 4 : -4);
+        var player = Battle();
+        for (int i = 0; i < 4; i++) Obj("Corner" + (i + 1), null, i == 0 || i == 3 ? -8 : 8, i < 2 ? 4 : -4);
 
-        var player = Obj("Player", 0, -4);
-        player.tag = "Player";
-        player.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-        player.AddComponent<BoxCollider2D>();
-
-        var orbObject = Obj("Orb", 0, -1);
-        orbObject.tag = "Orb";
+        var orbObject = Obj("Orb", null, 0, -1, "Orb");
         orbObject.AddComponent<SpriteRenderer>();
         var orb = Trigger<B_Orb>(orbObject);
         orb.respawnTime = 1;
 
-        var body = Obj("OrbStealer", 0, 0, Obj("StealerSpawn").transform);
+        var body = Obj("OrbStealer", Obj("StealerSpawn").transform);
         body.AddComponent<Rigidbody2D>().gravityScale = 0;
-        Obj("OrbHolder", parent: body.transform);
-        Trigger<B_OrbStealerHitBox>(Obj("HitBox", 0, 1, body.transform));
+        Obj("OrbHolder", body.transform);
+        Trigger<B_OrbStealerHitBox>(Obj("HitBox", body.transform, 0, 1));
         var stealer = Trigger<B_OrbStealer2>(body);
-        foreach (var (field, value) in new (string, object)[] { ("speed", 6f), ("rotationSpeed", 360f), ("distanceFromPlayer", 3f) })
-            typeof(B_OrbStealer2).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stealer, value);
+        Set(stealer, ("speed", 6f), ("rotationSpeed", 360f), ("distanceFromPlayer", 3f));
         return (player.transform, orb, stealer);
     }
 

@@ -9,6 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UIElements;
 using UnityStandIn;
 using Xunit;
+using static Scenes;
 using Object = UnityEngine.Object;
 
 public class OverworldTests
@@ -31,7 +32,6 @@ public class OverworldTests
         }
     }
 
-    internal static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0) => Example.Obj(name, parent, x, y);
     internal static PlayerInput Input(GameObject go, string map) => Example.Input(go, map);
     internal static U_EnemyEncounterData Encounter(params string[] enemies) => Example.Phase(0, 0, enemies).enemyEncounterData;
 

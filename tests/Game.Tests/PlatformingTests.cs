@@ -7,30 +7,18 @@ using UnityEngine.Audio;
 using UnityEngine.InputSystem;
 using UnityStandIn;
 using Xunit;
+using static Scenes;
 
 public class PlatformingTests
 {
     public PlatformingTests() => Host.Reset();
 
-    internal static GameObject Child(string name, GameObject parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        go.transform.localPosition = Vector3.zero;
-        return go;
-    }
-
-    // A field the inspector sets (private [SerializeField] ones included).
-    internal static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-
     // The battle's player: its dust particles as child 0, a rig of sprites, the clouds of its dash, its PlayerInput.
     internal static B_Player Player(Vector3 at)
     {
         var go = new GameObject("Player") { tag = "Player", layer = 10 };
-        go.transform.position = at;
-        Child("Dust", go).AddComponent<ParticleSystem>();
-        Child("Body", Child("Rig", go)).AddComponent<SpriteRenderer>();
+        Obj("Dust", go.transform).AddComponent<ParticleSystem>();
+        Obj("Body", Obj("Rig", go.transform).transform).AddComponent<SpriteRenderer>();
         go.AddComponent<SpriteRenderer>();
         go.AddComponent<Rigidbody2D>();
         go.AddComponent<BoxCollider2D>();
@@ -39,11 +27,10 @@ public class PlatformingTests
         input.actions = InputActionAsset.FromJson(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Input/Controls.inputactions")));
         input.defaultActionMap = "PlayerPlatform";
         var player = go.AddComponent<B_Player>();
-        Set(player, "rigTransform", go.transform.GetChild(1));
-        Set(player, "clouds", Child("Clouds", go).AddComponent<ParticleSystem>());
-        Set(player, "blinkSpeed", 0.1f);
+        Set(player, ("rigTransform", go.transform.GetChild(1)), ("clouds", Obj("Clouds", go.transform).AddComponent<ParticleSystem>()), ("blinkSpeed", 0.1f));
         (player.moveForce, player.dashSpeed, player.dashTime, player.invulnerabilityTime) = (20, 12, 0.2f, 0.5f);
         (player.gravityScaleJump, player.gravityScaleStopJump, player.gravityScaleDefault, player.jumpForce, player.onAirMultiplier) = (1, 6, 2, 500, 0.5f);
+        go.transform.position = at; // its children with it
         return player;
     }
 

@@ -7,6 +7,7 @@ using UnityEngine.UIElements;
 using UnityStandIn;
 using Xunit;
 using static OverworldTests;
+using static Scenes;
 
 public class SaveAndLevelTests
 {
