@@ -104,7 +104,7 @@ namespace UnityStandIn
             if (obj is MonoBehaviour mb)
             {
                 Coroutines.Stop(mb, c => true);
-                Coroutines.CancelInvoke(mb, null);
+                Coroutines.CancelInvoke(mb);
                 if (mb.enableCalled) { mb.enableCalled = false; Messages.Call(mb, "OnDisable", null); }
                 if (mb.awoken) Messages.Call(mb, "OnDestroy", null);
             }
@@ -129,7 +129,6 @@ namespace UnityStandIn
             return cache[(type, name, args)] = found;
         }
 
-        internal static bool Has(object target, string name) => Find(target.GetType(), name, 0) != null || Find(target.GetType(), name, 1) != null;
 
         // Calls a Unity message; an exception is logged, as Unity does, and the loop goes on.
         internal static void Call(object target, string name, object arg)
@@ -236,7 +235,7 @@ namespace UnityStandIn
         }
 
         internal static void Invoke(MonoBehaviour owner, string method, float delay) => invokes.Add((owner, method, Time.timeAsDouble + delay));
-        internal static void CancelInvoke(MonoBehaviour owner, string method) => invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
+        internal static void CancelInvoke(MonoBehaviour owner) => invokes.RemoveAll(i => i.owner == (object)owner);
 
         internal static void RunInvokes()
         {
