@@ -200,7 +200,6 @@ namespace UnityStandIn
             c.frame = Time.frameCount;
             if (c.wait is WaitForSeconds w) c.until = Time.timeAsDouble + w.seconds;
             if (c.wait is WaitForSecondsRealtime r) c.until = Time.realtimeSinceStartupAsDouble + r.seconds;
-            if (c.wait is IEnumerator nested) c.wait = Start(c.owner, nested);
         }
 
         static void Finish(Coroutine c)
@@ -223,7 +222,6 @@ namespace UnityStandIn
                 case WaitForSeconds _: return phase == Phase.Update && Time.timeAsDouble >= c.until - 1e-6;
                 case WaitForSecondsRealtime _: return phase == Phase.Update && Time.realtimeSinceStartupAsDouble >= c.until - 1e-6;
                 case WaitUntil u: return phase == Phase.Update && u.predicate();
-                case Coroutine other: return phase == Phase.Update && other.done;
                 default: return phase == Phase.Update && Time.frameCount > c.frame;
             }
         }
@@ -252,13 +250,6 @@ namespace UnityStandIn
     {
         internal static T Clone<T>(T original, Transform parent, Vector3? position, Quaternion? rotation) where T : Object
         {
-            if (original is ScriptableObject so)
-            {
-                var copy = (ScriptableObject)Activator.CreateInstance(so.GetType(), true);
-                CopyFields(so, copy, new Dictionary<object, object>(), true);
-                copy.name = so.name + "(Clone)";
-                return (T)(object)copy;
-            }
             GameObject source = original as GameObject ?? ((Component)(object)original).gameObject;
             var map = new Dictionary<object, object>();
             World.building++;
