@@ -233,6 +233,7 @@ public class B_DeerSpawn : MonoBehaviour
     private void OnDisable()
     {
         hasTurnedBack = false;
+        transform.position = startPosition;
         transform.localScale = startingScale;
         GetComponent<SpriteRenderer>().enabled = true;
         GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f);

@@ -66,13 +66,13 @@ public class B_E_AbilityHandler : MonoBehaviour
         for (int i = 0; i < ProjectileSpawnerLocation.Length; i++)
         {
             GameObject spawner = Instantiate(ProjectileSpawner, ProjectileSpawnerLocation[i].transform.position, ProjectileSpawnerLocation[i].transform.rotation);
+            spawner.transform.parent = ProjectileSpawnerLocation[i].transform;
+            instantiatedSpawners.Add(spawner);
+            spawner.SetActive(false);
             if(spawner.name == "DeerSpawner(Clone)")
             {
                 spawner.transform.Translate(Vector3.right * 1f);
             }
-            spawner.transform.parent = ProjectileSpawnerLocation[i].transform;
-            instantiatedSpawners.Add(spawner);
-            spawner.SetActive(false);
 
             if(additionalProjectileSpawner != null)
             {

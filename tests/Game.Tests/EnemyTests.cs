@@ -100,9 +100,9 @@ public class EnemyTests : IDisposable
         Assert.Equal((true, false), (feathers.activeSelf, butt.activeSelf));
     }
 
-    static B_DeerSpawn Deer(float speed)
+    static B_DeerSpawn Deer(float speed, GameObject deer = null)
     {
-        var deer = Obj("DeerSpawner");
+        deer ??= Obj("DeerSpawner");
         deer.AddComponent<SpriteRenderer>();
         deer.AddComponent<AudioSource>();
         deer.AddComponent<BoxCollider2D>().isTrigger = true;
@@ -126,9 +126,32 @@ public class EnemyTests : IDisposable
         Host.Run(1f);
         Assert.InRange(deer.transform.position.x, 11.5f, 12.5f);
         Assert.Equal(290, PartyHealth());
-        Host.Run(1.1f);
+        Host.Run(0.9f);
+        Assert.InRange(deer.transform.position.x, 22.5f, 23f);
+        Host.Run(0.2f);
         Assert.False(deer.gameObject.activeSelf);
-        Assert.InRange(deer.transform.position.x, 23.9f, 24.3f);
+        Assert.Equal(0, deer.transform.position.x); // back where it started, for its next run
+    }
+
+    [Fact]
+    public void AbilityHandler_SendsItsDeerCopyAgain_FromWhereItPlacedIt_AndItHitsAgain()
+    {
+        B_SpawnerLocation location = null;
+        Host.Build(() =>
+        {
+            Battle();
+            location = Location("E_SpawnerTop", -10, -4);
+            Enemy("Deer", Deer(12, Host.Prefab("DeerSpawner")).gameObject);
+        });
+        Host.Frame();
+        var copy = location.transform.GetChild(0).gameObject;
+        Host.Run(2.1f);
+        Assert.False(copy.activeSelf);
+        Assert.Equal(290, PartyHealth());
+        for (int i = 0; i < 300 && !copy.activeSelf; i++) Host.Frame();
+        Assert.Equal(-9f, copy.transform.position.x, 3);
+        Host.Run(1f);
+        Assert.Equal(280, PartyHealth());
     }
 
     [Theory]
