@@ -94,6 +94,7 @@ namespace UnityStandIn
             if (obj is null || obj.destroyed) return;
             if (obj is GameObject go)
             {
+                go.SetActive(false); // as Unity: the whole object is disabled (OnDisable, its components all there) before it is destroyed
                 foreach (Transform child in go.transform) DestroyNow(child.gameObject);
                 foreach (var c in go.components.ToList()) DestroyNow(c);
                 go.transform.parent?.children.Remove(go.transform);
