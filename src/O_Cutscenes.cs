@@ -1091,6 +1091,6 @@ public class O_Cutscenes : MonoBehaviour
 
     void OnUnPause()
     {
-        U_PauseMenu.instance.OnPauseButtonPressed();
+        U_PauseMenu.instance.OnCancelButtonPressed();
     }
 }

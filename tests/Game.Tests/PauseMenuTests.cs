@@ -100,7 +100,10 @@ public class PauseMenuTests
 
         Assert.False(Shown("PauseMenu"));
         Assert.Equal(1f, Time.timeScale);
-        Host.Run(0.25f);
+        Host.Run(0.1f);
+        Host.Send(input, "UnPause"); // a second one, while the UI map is still on, pauses nothing
+        Assert.False(Shown("PauseMenu"));
+        Host.Run(0.15f);
         Assert.Equal("Overworld", input.currentActionMap.name);
     }
 
