@@ -214,13 +214,7 @@ public class BattleTests
         File.WriteAllText(Path.Combine(dataPath, "save.json"), JsonUtility.ToJson(new U_GameData { quest1 = 1, overworldLocation = new Vector3(4, 2, 0) }));
         Host.Scene("Overworld2", () => new GameObject("Overworld"));
         Battle(mp: 1, fullATB: true, 10);
-        Host.Build(() => // a deer on its run, that the scene's unloading stops
-        {
-            var deer = Obj("DeerSpawner", null, 0, 9);
-            deer.AddComponent<SpriteRenderer>();
-            deer.AddComponent<AudioSource>();
-            deer.AddComponent<B_DeerSpawn>();
-        });
+        Host.Build(() => EnemyTests.Deer(3).transform.position = new Vector3(0, 9)); // a deer on its run, that the scene's unloading stops
         Host.Frame(); // a full ATB opens the menu
         Host.Send(input, "D");
         Host.Run(0.4f);

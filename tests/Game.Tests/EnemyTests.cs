@@ -100,7 +100,7 @@ public class EnemyTests : IDisposable
         Assert.Equal((true, false), (feathers.activeSelf, butt.activeSelf));
     }
 
-    static B_DeerSpawn Deer(float speed, GameObject deer = null)
+    internal static B_DeerSpawn Deer(float speed, GameObject deer = null)
     {
         deer ??= Obj("DeerSpawner");
         deer.AddComponent<SpriteRenderer>();
