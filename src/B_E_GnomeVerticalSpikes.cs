@@ -153,6 +153,7 @@ public class B_E_GnomeVerticalSpikes : MonoBehaviour
 
         transform.localScale = squeezeScale;
 
+        SfxManager.sfxManager.PlayOneShot("Branch");
         startTime = Time.time;
         while (Time.time < startTime + squeezeReturnDuration)
         {
@@ -169,7 +170,6 @@ public class B_E_GnomeVerticalSpikes : MonoBehaviour
                 projectile.EnableProjectileCollision();
             }
 
-            SfxManager.sfxManager.PlayOneShot("Branch");
             yield return null;
         }
 
@@ -338,6 +338,7 @@ public class B_E_GnomeVerticalSpikes : MonoBehaviour
 
     public void StartDeathDecay()
     {
+        StopAllCoroutines();
         StartCoroutine(DecayOnGnomeDeath());
         print("Started coroutine in vertical spikes");
     }

@@ -341,6 +341,19 @@ public class EnemyTests : IDisposable
     }
 
     [Fact]
+    public void Gnome_GoneWhileItsPlantDecays_ThePlantStillDecaysAndStaysGone()
+    {
+        B_E_Gnome gnome = null;
+        Host.Build(() => { Battle(1).transform.position = new Vector3(3, 0); gnome = Gnome(0, 1); });
+        Host.Run(2.5f);
+        Assert.Single(Host.Logs, l => l.Contains("Branch")); // one sound for its squeeze
+        var plant = gnome.listOfVerticalSpikes.Single();
+        gnome.gameObject.SetActive(false);
+        Host.Run(1.5f);
+        Assert.False(plant.activeSelf);
+    }
+
+    [Fact]
     public void Trident_TurnsTowardThePlayer()
     {
         Transform trident = null;
