@@ -99,7 +99,8 @@ public class B_EffectHandler : MonoBehaviour
             }
         }
 
-        Debug.LogError("no more inactive pooled " + pool[0].name + " to make active!!");
-        return null;
+        GameObject createdObject = Instantiate(pool[0]);
+        pool.Add(createdObject);
+        return createdObject;
     }
 }

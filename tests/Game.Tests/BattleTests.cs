@@ -164,6 +164,9 @@ public class BattleTests
         Assert.Equal(enemies[0].transform.position, Effect<B_SwordSlash>().transform.position);
         Assert.Contains("10", Popups());
         Assert.Equal(new[] { true, false, false }, enrage.transform.Cast<Transform>().Select(t => t.gameObject.activeSelf));
+        ((B_CharRed)red).UseAbility();
+        ((B_CharRed)red).UseAbility(); // a third slash while the pool's two still play
+        Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<B_SwordSlash>().Length);
         Host.Run(0.5f);
         Assert.InRange(enemies[0].transform.eulerAngles.z, 60f, 120f);
         Host.Run(0.6f);
