@@ -264,7 +264,7 @@ public class B_OrbStealer2 : MonoBehaviour
     {
         isAboutToDie = false;
         hasTakenOrb = false;
-        if (closestObject != null && closestObject.transform.parent == this.gameObject)
+        if (closestObject != null && closestObject.transform.parent == transform.GetChild(0))
             closestObject.transform.parent = null;
     }
 }

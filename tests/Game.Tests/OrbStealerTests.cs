@@ -66,5 +66,7 @@ public class OrbStealerTests : IDisposable
         Assert.True(!stealer.hasTakenOrb && body.position.y > 3.5f && Mathf.Abs(body.position.x) < 10);
         Host.Run(3f);
         Assert.Equal(holder, orb.transform.parent);
+        body.gameObject.SetActive(false); // it lets go of the orb it carries
+        Assert.Null(orb.transform.parent);
     }
 }
