@@ -23,7 +23,7 @@ public class B_Player : MonoBehaviour
     private float dragMultiplier = 3;
     public float dashTime;
     [HideInInspector] public bool isDashing = false;
-    [HideInInspector] public bool invulnerable = true;
+    [HideInInspector] public bool invulnerable = false;
     private bool canDash;
 
 

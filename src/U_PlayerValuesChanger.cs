@@ -18,6 +18,7 @@ public class U_PlayerValuesChanger : MonoBehaviour
             playerMovementScript.gravityScaleDefault = playerValueConfigurationsList[indexOfUsedConfiguration].gravityScaleDefault;
             playerMovementScript.onAirMultiplier = playerValueConfigurationsList[indexOfUsedConfiguration].onAirMultiplier;
             playerMovementScript.jumpForce = playerValueConfigurationsList[indexOfUsedConfiguration].jumpForce;
+            playerMovementScript.startMoveForce = playerValueConfigurationsList[indexOfUsedConfiguration].moveForce;
         }
     }
 }

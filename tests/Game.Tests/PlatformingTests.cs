@@ -52,7 +52,7 @@ public class PlatformingTests
     public void Player_MovesJumpsDropsDashesAndBlinks_WithTheChosenValues()
     {
         var config = ScriptableObject.CreateInstance<U_PlayerValues>();
-        (config.gravityScaleJump, config.gravityScaleStopJump, config.gravityScaleDefault, config.onAirMultiplier, config.jumpForce) = (1, 5, 2, 0.5f, 450);
+        (config.gravityScaleJump, config.gravityScaleStopJump, config.gravityScaleDefault, config.onAirMultiplier, config.jumpForce, config.moveForce) = (1, 5, 2, 0.5f, 450, 30);
         var player = Scene(Vector3.zero, p =>
         {
             var ground = new GameObject("Ground") { layer = 8 };
@@ -72,11 +72,17 @@ public class PlatformingTests
         float Peak() { float top = 0; do { Host.Frame(); top = Math.Max(top, player.transform.position.y); } while (rb.velocity.y > 0); return top; }
         Host.Frame();
         Assert.Equal((5f, 450f), (player.gravityScaleStopJump, player.jumpForce));
+        Land();
+        Host.Send(input, "Collect"); // a dash before any damage leaves the body whole
+        Assert.Equal(0.5f, body.color.a);
+        Host.Run(0.3f);
+        Assert.Equal(1f, body.color.a);
+        Land();
 
         Host.Send(input, "PlatformMove", new Vector2(1, 0));
         Host.Run(1f);
         Assert.Equal((true, 1f), (player.facingRight, player.transform.localScale.x));
-        Assert.InRange(rb.velocity.x, 2.3f, 2.45f); // drag holds it at sqrt(moveForce / 3 - 1)
+        Assert.InRange(rb.velocity.x, 2.9f, 3.05f); // drag holds it at sqrt(moveForce / 3 - 1), the configuration's moveForce
         Host.Send(input, "PlatformMove", new Vector2(-1, 0));
         Host.Run(0.5f);
         Assert.Equal((false, -1f), (player.facingRight, player.transform.localScale.x));
