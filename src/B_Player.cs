@@ -207,7 +207,7 @@ public class B_Player : MonoBehaviour
             {
                 facingRight = false;
             }
-            else
+            else if (moveVector.x > 0)
             {
                 facingRight = true;
             }
