@@ -22,6 +22,7 @@ public class TestVSScreen : MonoBehaviour
     private bool openDoors;
 
     private float timer;
+    private float leftDoorOpenX, rightDoorOpenX;
     private void Awake()
     {
         DontDestroyOnLoad(gameObject);
@@ -30,6 +31,8 @@ public class TestVSScreen : MonoBehaviour
     private void Start()
     {
         vsText.SetActive(false);
+        leftDoorOpenX = leftSlidingDoor.transform.localPosition.x;
+        rightDoorOpenX = rightSlidingDoor.transform.localPosition.x;
     }
     private void Update()
     {
@@ -115,14 +118,14 @@ public class TestVSScreen : MonoBehaviour
 
     private void OpenDoors()
     {
-        if (leftSlidingDoor.transform.localPosition.x < -10.86f)
+        if (leftSlidingDoor.transform.localPosition.x > leftDoorOpenX)
         {
             leftSlidingDoor.transform.position = new Vector3(leftSlidingDoor.transform.position.x - (slidingDoorSpeed * Time.deltaTime),
                                                         leftSlidingDoor.transform.position.y,
                                                         leftSlidingDoor.transform.position.z);
         }
 
-        if (rightSlidingDoor.transform.localPosition.x > -10.69f)
+        if (rightSlidingDoor.transform.localPosition.x < rightDoorOpenX)
         {
             rightSlidingDoor.transform.position = new Vector3(rightSlidingDoor.transform.position.x + (slidingDoorSpeed * Time.deltaTime),
                                                         rightSlidingDoor.transform.position.y,

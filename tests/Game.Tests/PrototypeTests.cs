@@ -56,6 +56,8 @@ public class PrototypeTests
         Assert.InRange(right.transform.localPosition.x, -11.5f, -10.69f);
 
         Host.Run(2.1f);
+        Assert.True(vs != null && left.transform.localPosition.x < -11 && right.transform.localPosition.x > -10); // the doors open
+        Host.Run(0.6f);
         Assert.True(vs == null && left == null);
         Assert.Equal("StrategyMenuSoltemex", SceneManager.GetActiveScene().name);
         Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception") || l.StartsWith("Warning"));
