@@ -57,6 +57,7 @@ public class DialogueManager : MonoBehaviour
             if (currentIndex - 1 < currentConvo.GetLength())
             {
                 characterName.text = currentConvo.GetLineByIndex(currentIndex).speaker.GetName();
+                StopAllCoroutines();
                 StartCoroutine(TypeText(dialogue.text = currentConvo.GetLineByIndex(currentIndex).dialogue));
                 characterPortrait.style.backgroundImage = new StyleBackground(currentConvo.GetLineByIndex(currentIndex).speaker.GetSprite());
             }
@@ -88,7 +89,7 @@ public class DialogueManager : MonoBehaviour
 
     private IEnumerator TypeText(string text)
     {
-        complete = false;
+        complete = text.Length == 0;
         int index = 0;
         while (!complete)
         {

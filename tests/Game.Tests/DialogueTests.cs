@@ -54,7 +54,7 @@ public class DialogueTests
         Assert.False(box.visible);
 
         var tester = manager.GetComponent<Tester>();
-        tester.convo = Convo(("Red", "Hello there"), ("Blue", "Hi"));
+        tester.convo = Convo(("Red", "Hello there"), ("Blue", "Hi"), ("Red", "Bye"));
         (cutscene.playingDialogue, Time.timeScale) = (true, 0);
         tester.StartConvo();
         Assert.True(box.visible);
@@ -71,8 +71,10 @@ public class DialogueTests
 
         manager.ReadNext();
         Assert.Equal(("Blue", "H"), (name.text, Shown(text)));
+        manager.ReadNext(); // completes the line and at once moves on
+        manager.ReadNext();
         Host.Run(0.5f);
-        Assert.Equal("Hi", Shown(text));
+        Assert.Equal(("Red", "Bye"), (name.text, Shown(text)));
         Assert.True(box.visible && cutscene.playingDialogue);
 
         manager.ReadNext();
