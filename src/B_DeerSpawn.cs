@@ -165,7 +165,7 @@ public class B_DeerSpawn : MonoBehaviour
 
             if (!hasExploded)
             {
-                if(crashSound != null)
+                if(crashSound != null && i == 1)
                 {
                     GetComponent<AudioSource>().enabled = false;
                     SfxManager.sfxManager.PlayOneShot(crashSound, 1, transform.position.x);

@@ -116,7 +116,7 @@ public class B_VictoryScreen : MonoBehaviour
         //move arrows
         if (eventIndex == 5)
         {
-            if (highArrow.transform.position.x < 0f)
+            if (highArrow.transform.localPosition.x < 0f)
             {
                 highArrow.transform.localPosition += new Vector3(arrowSpeed * Time.unscaledDeltaTime, 0, 0);
                 lowArrow.transform.localPosition -= new Vector3(arrowSpeed * Time.unscaledDeltaTime, 0, 0);

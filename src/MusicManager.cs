@@ -46,7 +46,8 @@ public class MusicManager : MonoBehaviour
 
     private void OnEnable()
     {
-        SceneManager.sceneLoaded += OnSceneLoaded;
+        if (musicManager == this)
+            SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
     private void OnDisable()
@@ -86,7 +87,7 @@ public class MusicManager : MonoBehaviour
         foreach (Sound s in sounds)
         {
             
-            if (s.name == musicException)
+            if (s.name == musicException && !s.source.isPlaying)
             {
                 Play(s.name);
                 FadeInCaller(s.name, 0.04f);

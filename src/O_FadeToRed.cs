@@ -75,7 +75,7 @@ public class O_FadeToRed : MonoBehaviour
             isInTransition = false;
             return;
         }
-        else if (fadeTimer < fadeTime)
+        else if (isInTransition && fadeTimer < fadeTime)
         {
             Color tmp = sr.color;
             tmp.r = Mathf.Lerp(sr.color.r, 0.62f, fadeTimer / fadeTime);

@@ -93,7 +93,7 @@ public class O_VSScreen : MonoBehaviour
         {
             CameraShakeManager.instance.CameraShake(impulseSource);
             leftSlidingDoor.transform.localPosition = new Vector3(0.05f, leftSlidingDoor.transform.localPosition.y, leftSlidingDoor.transform.localPosition.z);
-            rightSlidingDoor.transform.localPosition = new Vector3(0, leftSlidingDoor.transform.localPosition.y, leftSlidingDoor.transform.localPosition.z);
+            rightSlidingDoor.transform.localPosition = new Vector3(0, rightSlidingDoor.transform.localPosition.y, rightSlidingDoor.transform.localPosition.z);
             MoveToNextPhase();
         }
         slidingDoorSpeed += slidingDoorAcceleration * Time.deltaTime;
