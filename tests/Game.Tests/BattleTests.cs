@@ -39,7 +39,6 @@ public class BattleTests
         {
             player = Player(Vector3.zero);
             player.GetComponent<Rigidbody2D>().gravityScale = player.gravityScaleDefault = 0; // it floats where it is put
-            player.invulnerable = false;
             input = player.GetComponent<PlayerInput>();
             party = new GameObject("PlayerParty").AddComponent<B_PlayerParty>();
             red = Member<B_CharRed>("Red", 10);

@@ -16,7 +16,7 @@ public class EnemyTests : IDisposable
 
     static int Active(string name) => Object.FindObjectsOfType<Transform>().Count(t => t.name == name);
 
-    // The battle (see Scenes) with the player that the attacks hurt: its layer, sprite and dash clouds, vulnerable.
+    // The battle (see Scenes) with the player that the attacks hurt: its layer, sprite and dash clouds.
     static GameObject Battle(int enrage = 0)
     {
         var player = Scenes.Battle(enrage);
@@ -26,7 +26,6 @@ public class EnemyTests : IDisposable
         clouds.AddComponent<Animator>();
         var p = player.AddComponent<B_Player>();
         Set(p, ("rigTransform", player.transform), ("clouds", clouds.AddComponent<ParticleSystem>()));
-        p.invulnerable = false;
         return player;
     }
 
