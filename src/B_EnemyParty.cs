@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -56,7 +55,7 @@ public class B_EnemyParty : MonoBehaviour
             aliveEnemy[targetedEnemyNumber].gameObject.GetComponent<B_SingleEnemy>().DeathRotation();
             currentAmountOfEnemies--;
             enrageMeter++;
-            B_MpBar.RestoreMpBar(Convert.ToInt32(1));
+            B_MpBar.RestoreMpBar(1);
         }
         makeAListOfAliveEnemies();
     }

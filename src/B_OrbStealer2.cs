@@ -71,7 +71,7 @@ public class B_OrbStealer2 : MonoBehaviour
     {
         if (!hasTakenOrb && collision.tag == "Orb" && collision.transform.parent == null && collision.GetComponent<B_Orb>().hasBeenPickedUp == false)
         {
-            collision.transform.SetParent(gameObject.transform.GetChild(0).GetComponent<Transform>());
+            collision.transform.SetParent(gameObject.transform.GetChild(0));
             collision.GetComponent<B_Orb>().hasBeenCaptured = true;
             hasTakenOrb = true;
             closestObject = collision.gameObject;

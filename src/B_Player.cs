@@ -93,8 +93,8 @@ public class B_Player : MonoBehaviour
         originalScale = transform.localScale;
         flippedScale = new Vector3(-originalScale.x, originalScale.y, originalScale.z);
 
-        tacticalMenu = FindObjectOfType<B_TacticalMenu>().GetComponent<B_TacticalMenu>();
-        playerParty = FindObjectOfType<B_PlayerParty>().GetComponent<B_PlayerParty>();
+        tacticalMenu = FindObjectOfType<B_TacticalMenu>();
+        playerParty = FindObjectOfType<B_PlayerParty>();
     }
 
     private void Update()

@@ -50,7 +50,7 @@ public class B_PlayerIconHandler : MonoBehaviour
 
     void RefreshOneHealthBar(B_PartyMember member, GameObject bar)
     {
-        float memberPrecentageLeft = (float)member.currentHealth / (float)member.maxHealth;
+        float memberPrecentageLeft = member.currentHealth / member.maxHealth;
         if (memberPrecentageLeft > .5f)
         {
             bar.GetComponent<SpriteRenderer>().color = new Color(97f / 255f, 200f / 255f, 72f / 255f);

@@ -160,7 +160,7 @@ public class B_TacticalMenu : MonoBehaviour
         }
         if (characterColor == "Blue")
         {
-            if (blueMember.isDead || B_MpBar.CanUseMp().Equals(false))
+            if (blueMember.isDead || !B_MpBar.CanUseMp())
             {
                 blueMemberBlingEffect.gameObject.SetActive(false);
                 blueMember.gameObject.GetComponentInChildren<TextMeshPro>().color = darkText;
@@ -184,7 +184,7 @@ public class B_TacticalMenu : MonoBehaviour
         }
         if (characterColor == "Green")
         {
-            if (greenMember.isDead || B_MpBar.CanUseMp().Equals(false))
+            if (greenMember.isDead || !B_MpBar.CanUseMp())
             {
                 greenMemberBlingEffect.gameObject.SetActive(false);
                 greenMember.gameObject.GetComponentInChildren<TextMeshPro>().color = darkText;

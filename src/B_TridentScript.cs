@@ -22,7 +22,7 @@ public class B_TridentScript : MonoBehaviour
     private void RotateTowardsTarget()
     {
         targetDirection = (playerTransform.position - transform.position).normalized;
-        Quaternion targetRotation = Quaternion.LookRotation(transform.forward, targetDirection); ;
+        Quaternion targetRotation = Quaternion.LookRotation(transform.forward, targetDirection);
 
         Quaternion rotation = Quaternion.RotateTowards(transform.rotation, targetRotation, rotationSpeed * Time.deltaTime);
         rb.SetRotation(rotation);

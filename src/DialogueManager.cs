@@ -8,9 +8,9 @@ public class DialogueManager : MonoBehaviour
 
     public bool complete = true;
 
-    private UnityEngine.UIElements.Label dialogue;
-    private UnityEngine.UIElements.Label characterName;
-    private UnityEngine.UIElements.VisualElement characterPortrait;
+    private Label dialogue;
+    private Label characterName;
+    private VisualElement characterPortrait;
     public VisualElement dialogueBox;
     private int currentIndex;
     private Conversation currentConvo;

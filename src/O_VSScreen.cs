@@ -116,7 +116,7 @@ public class O_VSScreen : MonoBehaviour
             hasLoadedStrategyScreen = true;
         }
 
-        this.gameObject.transform.position = (Vector2)GameObject.Find("Main Camera").transform.position + new Vector2(-0, 0);
+        this.gameObject.transform.position = (Vector2)GameObject.Find("Main Camera").transform.position;
         if (timer > slidingDoorTimeClosedAfterVsTextAnimation)
         {
             MoveToNextPhase();
