@@ -294,10 +294,9 @@ public class B_Player : MonoBehaviour
             color.a = 0.5f;
             foreach (Transform child in rigTransform)
             {
-                GameObject child2 = child.gameObject;
-                if (child2.GetComponent<SpriteRenderer>() != null)
+                if (child.GetComponent<SpriteRenderer>() != null)
                 {
-                    child2.GetComponent<SpriteRenderer>().color = color;
+                    child.GetComponent<SpriteRenderer>().color = color;
                 }
             }
             canDash = false;
@@ -315,10 +314,9 @@ public class B_Player : MonoBehaviour
             color.a = 1;
             foreach (Transform child in rigTransform)
             {
-                GameObject child2 = child.gameObject;
-                if (child2.GetComponent<SpriteRenderer>() != null)
+                if (child.GetComponent<SpriteRenderer>() != null)
                 {
-                    child2.GetComponent<SpriteRenderer>().color = color;
+                    child.GetComponent<SpriteRenderer>().color = color;
                 }
             }
         }
@@ -358,20 +356,18 @@ public class B_Player : MonoBehaviour
             blinkColor.a = 0.2f;
             foreach (Transform child in rigTransform)
             {
-                GameObject child2 = child.gameObject;
-                if (child2.GetComponent<SpriteRenderer>() != null)
+                if (child.GetComponent<SpriteRenderer>() != null)
                 {
-                    child2.GetComponent<SpriteRenderer>().color = blinkColor;
+                    child.GetComponent<SpriteRenderer>().color = blinkColor;
                 }
             }
             yield return new WaitForSeconds(blinkSpeed);
             blinkColor.a = 1;
             foreach (Transform child in rigTransform)
             {
-                GameObject child2 = child.gameObject;
-                if (child2.GetComponent<SpriteRenderer>() != null)
+                if (child.GetComponent<SpriteRenderer>() != null)
                 {
-                    child2.GetComponent<SpriteRenderer>().color = blinkColor;
+                    child.GetComponent<SpriteRenderer>().color = blinkColor;
                 }
             }
             yield return new WaitForSeconds(blinkSpeed);

@@ -1073,8 +1073,7 @@ public class O_Cutscenes : MonoBehaviour
 
     void OnJump(InputValue value)
     {
-        float v = value.Get<float>();
-        if (v >= 1)
+        if (value.Get<float>() >= 1)
         {
             jumpPressed = true;
         }
