@@ -62,7 +62,7 @@ public class MusicManager : MonoBehaviour
 
     private void PlayMusicForScene()
     {
-        bool EditorWarning = false;
+        bool sceneHasMusic = false;
         foreach (ScenesAndMusic scene in MusicForScenes)
         {
             if (scene.SceneName == SceneManager.GetActiveScene().name)
@@ -73,10 +73,10 @@ public class MusicManager : MonoBehaviour
                     Debug.LogWarning("Music track missing: " + scene.MusicTrack + " not found!");
                     return;
                 }
-                EditorWarning = true;
+                sceneHasMusic = true;
             }
         }
-        if(EditorWarning == false)
+        if(sceneHasMusic == false)
         {
             Debug.LogWarning("Music for scene " + SceneManager.GetActiveScene().name + " not found. Check Musicmanager if necessary.");
         }
