@@ -18,7 +18,7 @@ public class B_FinalBossPhase1 : MonoBehaviour
     public Conversation speech;
     public GameObject elevator;
     public Animator transitionAnimation;
-    int number;
+    int spawnIndex;
     public List<GameObject> enemies;
     public List<GameObject> C_Spawns;
     public List<GameObject> fingers;
@@ -54,18 +54,18 @@ public class B_FinalBossPhase1 : MonoBehaviour
         C_Spawns.Add(GameObject.Find("C_Spawn2"));
         C_Spawns.Add(GameObject.Find("C_Spawn3"));
 
-        number = 0;
-        this.gameObject.transform.position = C_Spawns[number].transform.position;
+        spawnIndex = 0;
+        this.gameObject.transform.position = C_Spawns[spawnIndex].transform.position;
     }
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
         if (collision.tag == "Player")
         {
-            number++;
-            if (number < 1)
+            spawnIndex++;
+            if (spawnIndex < 1)
             {
-                this.gameObject.transform.position = C_Spawns[number].transform.position;
+                this.gameObject.transform.position = C_Spawns[spawnIndex].transform.position;
             }
             else
             {
